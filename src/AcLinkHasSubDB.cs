@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Windows.Forms;
-using Accounts;
 using Common;
 using System.Data.OracleClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Windows.Forms;
-using Accounts;
 using Common;
 using System.Data.SqlClient;
 using System.Data.OracleClient;

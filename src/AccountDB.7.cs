@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 namespace DataAccess
 {
-    public class AccountDB
+    public partial class AccountDB
     {
 
         #region Sql Literal Escaping
@@ -198,7 +198,7 @@ namespace DataAccess
                 using (IDbConnection cnOLEDB = DB.GetConnection())
                 {
                     IDbTransaction txnOLEDB = cnOLEDB.BeginTransaction(IsolationLevel.ReadCommitted);
-                    if (entry == EntryEnum.NEW)
+                    if (entry == EntryEnum.Add)
                     {
                         DB.UpdateDataset(ds, entry, txnOLEDB);
                     }

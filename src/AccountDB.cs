@@ -145,7 +145,7 @@ namespace DataAccess
             {
                 vdb.FillDatasetByID(aclistDS, cnn, "AcMastId", acmastId);
             }
-            BrineVex.TableHelper.deleteRows(aclistDS.Tables["AcList"]);
+            SmUtils.TableHelper.deleteRows(aclistDS.Tables["AcList"]);
         }
 
         /// <summary>

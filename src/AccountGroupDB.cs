@@ -35,7 +35,7 @@ namespace DataAccess
             {
                 AclistDS aclistDS = new AclistDS();
 
-                if (entry == EntryEnum.Insert)
+                if (entry == EntryEnum.Add)
                 {
                     replanceTranNo(ds);
                 }
@@ -49,7 +49,7 @@ namespace DataAccess
 
                     dataBase.TrackUpdate(ds, entry, transaction, "Acmast", "AcMastId");
 
-                    if (entry == EntryEnum.Modify)
+                    if (entry == EntryEnum.Edit)
                     {
                         updateAcList(ds, aclistDS, transaction);
                         aclistDS.ExtendedProperties.Add("PrepareDSForUpdation", true);
@@ -81,7 +81,7 @@ namespace DataAccess
                     dataBase.UpdateDataset(ds, entry, transaction, "Acmast", "AcmastId");
                     dataBase.UpdateDataForHO(ds, entry, transaction, "Acmast", "AcmastId");
 
-                    if (entry == EntryEnum.Modify)
+                    if (entry == EntryEnum.Edit)
                     {
                         string strSql;
                         if (!strParentRefAcMastIdBeforeUpdation.Equals(strParentRefAcMastId) ||

@@ -33,7 +33,7 @@ namespace DataAccess
                 try
                 {
                     AllListDS allListDS = new AllListDS();
-                    if (entry == EntryEnum.New)
+                    if (entry == EntryEnum.Add)
                         replanceTranNo(ds);
                     db.prepareDsForUpdation(ds, ds.AllMast.TableName, entry);
                     transaction = con.BeginTransaction(IsolationLevel.ReadCommitted);
@@ -42,10 +42,10 @@ namespace DataAccess
                     db.TrackUpdate(ds, entry, transaction, ds.AllMast.TableName, "AllMastId");
                     switch (entry)
                     {                
-                        case EntryEnum.New:
+                        case EntryEnum.Add:
                             prepareAllList(ds.AllMast, allListDS);
                             break;
-                        case EntryEnum.Modified:
+                        case EntryEnum.Edit:
                             deleteAllList(ds.AllMast.Rows[0]["AllmastId"].ToString(), allListDS);
                             prepareAllList(ds.AllMast, allListDS);
                             break;
@@ -178,7 +178,7 @@ namespace DataAccess
                 string tmpAllmastid = getByName(Common.Utility.CleanString(myAllMastRow["Name"].ToString()), myAllMastRow["EntityID"].ToString(),tran,dataBase);
                if (tmpAllmastid != null && tmpAllmastid!=string.Empty)
                 {
-                    if (entry == Common.EntryEnum.New)
+                    if (entry == Common.EntryEnum.Add)
                         isValid = false;   
                     else if (tmpAllmastid != myAllMastRow["AllMastId"].ToString())
                         isValid = false;                   
@@ -197,7 +197,7 @@ namespace DataAccess
                     using (IDbConnection con = db.GetConnection())
                     {
                         IDbTransaction transaction = con.BeginTransaction(IsolationLevel.ReadCommitted);
-                        if (entry == Common.EntryEnum.Modified)
+                        if (entry == Common.EntryEnum.Edit)
                         {
                             db.UpdateDataset(ds, entry, transaction);
                             db.UpdateDataForHO(ds, entry, transaction, string.Empty, " ");

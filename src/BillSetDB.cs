@@ -26,7 +26,7 @@ namespace DataAccess
             try
             {
                 AllListDS allListDS = new AllListDS();
-                if (entry == EntryEnum.New)
+                if (entry == EntryEnum.Add)
                 {
                     this.replanceTranNo(ds);
                 }
@@ -45,16 +45,16 @@ namespace DataAccess
                     db.TrackUpdate(ds, entry, tran, "Allmast", "AllmastId");
                     switch (entry)
                     {
-                        case EntryEnum.New:
+                        case EntryEnum.Add:
 
                             allmastDB.prepareAllList(ds.Tables["Allmast"], allListDS);
                             break;
-                        case EntryEnum.Modification:
+                        case EntryEnum.Edit:
 
                             this.deleteAllList(ds.Tables["Allmast"].Rows[0]["AllmastId"].ToString(), allListDS);
                             allmastDB.prepareAllList(ds.Tables["Allmast"], allListDS);
                             break;
-                        case EntryEnum.Deletion:
+                        case EntryEnum.Delete:
 
                             this.deleteAllList(ds.Tables["Allmast"].Rows[0]["AllmastId"].ToString(), allListDS);
                             break;

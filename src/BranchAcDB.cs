@@ -24,7 +24,7 @@ namespace DataAccess
                 {
                     tran = cn.BeginTransaction(IsolationLevel.ReadCommitted);
 
-                    if (entry == EntryEnum.New)
+                    if (entry == EntryEnum.Add)
                     {
                         Number nextAccountNumber = numberDB.createNewAccountNumber(acmastRow, tran, db);
                         acmastRow["AcmastId"] = numberDB.getIdForSubAccount(nextAccountNumber, subAccountDS.Tables["Acmast"].Rows[0]["AcParentId"].ToString());

@@ -24,7 +24,7 @@ namespace DataAccess
 
                 DataBase dbLocal = new DataBase();
 
-                if (entry == EntryEnum.New)
+                if (entry == EntryEnum.Add)
                 {
                     replanceTranNo(configMastDS);                   
                 }

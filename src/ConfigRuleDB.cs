@@ -34,7 +34,7 @@ namespace DataAccess
             try
             {
                 
-                if (entry == EntryEnum.Adding)
+                if (entry == EntryEnum.Add)
                 {
                     replanceTranNo(configRuleDS);
                 }

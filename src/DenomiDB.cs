@@ -15,7 +15,7 @@ namespace DataAccess
                 using (IDbConnection conn = dataBase.GetConnection())
                 {
                     tran = conn.BeginTransaction(IsolationLevel.ReadCommitted);
-                    if ((entry == EntryEnum.Add) || (entry == EntryEnum.Update))
+                    if ((entry == EntryEnum.Add) || (entry == EntryEnum.Edit))
                     {
                         if (!validateDate(denomiDS.Tables["Denomi"].Rows[0], entry, tran, dataBase))
                             throw new Exception("DUPLICATE ENTRY");

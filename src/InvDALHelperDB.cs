@@ -448,7 +448,7 @@ namespace DataAccess
                 using (IDbConnection dbConn = dBase.GetConnection())
                 {
                     IDbTransaction dbTrans = dbConn.BeginTransaction(IsolationLevel.ReadCommitted);
-                    if (entry == EntryEnum.Purchase)
+                    if (entry == EntryEnum.Add)
                     {
                         dBase.UpdateDataset(ds, entry, dbTrans);
                     }

@@ -94,7 +94,7 @@ namespace DataAccess
 				string existingLangDictId = this.getLangDictIdByEngWord(Utility.CleanString(myLangDictRow["EngWord"].ToString()), tran, dataBase);
 				if (existingLangDictId != null && existingLangDictId != string.Empty)
 				{
-					if (entry == EntryEnum.New)
+					if (entry == EntryEnum.Add)
 					{
 						isValid = false;
 					}

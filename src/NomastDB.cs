@@ -360,9 +360,8 @@ namespace DataAccess
 
                 number.sqFillType = retDr["SQFilltype"] == null ? 0 : int.Parse(retDr["SQFilltype"].ToString());
                 string strnomaskID;
-                NoMaskDB noMaskDB = new NoMaskDB();
-                strnomaskID = noMaskDB.getNoMaskIDByNoMastID(nomastID);
-                DataSet nomaskdetds = noMaskDB.GetNoMaskDetByNoMaskID(strnomaskID);
+                strnomaskID = getNoMaskIdByNoMastID(nomastID);
+                DataSet nomaskdetds = getNomaskDetByNomaskID(strnomaskID);
                 number.enablePfix = 0;
                 number.enableSfix = 0;
                 foreach (DataRow dr in nomaskdetds.Tables[0].Rows)

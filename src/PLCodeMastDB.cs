@@ -81,7 +81,7 @@ namespace DataAccess
 
                 if(resultID != null && resultID != string.Empty)
                 {
-                    if(entry == EntryEnum.New)
+                    if(entry == EntryEnum.Add)
                     {
                         result = false;
                     }

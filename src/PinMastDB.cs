@@ -96,7 +96,7 @@ namespace DataAccess
                 string pinMastID = getPinMastIDByPost(myPinMastRow["Post"].ToString(), tran, dataBase);
                 if (pinMastID != null && pinMastID != string.Empty)
                 {
-                    if (entry == EntryEnum.New)
+                    if (entry == EntryEnum.Add)
                     {
                         isValid = false;
                     }

@@ -23,7 +23,7 @@ namespace DataAccess
             try
             {
                 #region Update Tran No
-                if (entry == EntryEnum.New)
+                if (entry == EntryEnum.Add)
                 {
                     replanceTranNo(ds);
                 }
@@ -93,7 +93,7 @@ namespace DataAccess
 
                 if (resultID != null && resultID != string.Empty)
                 {
-                    if (entry == EntryEnum.New)
+                    if (entry == EntryEnum.Add)
                     {
                         result = false;
                     }

@@ -53,7 +53,7 @@ namespace DataAccess
 
                     DataRow drProvTrMast = provTrDS.Tables[tableName].Rows[0];
 
-                    if (entry == EntryEnum.New)
+                    if (entry == EntryEnum.Add)
                     {
                         nomastDb.createNewTransactionNumber(drProvTrMast, "BillNO","Dt", transaction, dataBase);
                     }

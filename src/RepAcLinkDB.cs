@@ -156,7 +156,7 @@ namespace DataAccess
                 {
                     IDbTransaction transaction = connection.BeginTransaction(IsolationLevel.ReadCommitted);
 
-                    if (entry == EntryEnum.Modify)
+                    if (entry == EntryEnum.Edit)
                     {
                         dataBase.UpdateDataset(repOrderDS, entry, transaction);
                     }

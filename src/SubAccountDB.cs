@@ -24,7 +24,7 @@ namespace DataAccess
                 {
                     trans = con.BeginTransaction(IsolationLevel.ReadCommitted);
 
-                    if (entry == EntryEnum.New)
+                    if (entry == EntryEnum.Add)
                     {
                         NomastDB nm = new NomastDB();
                         nm.createNewAccountNumber(subAccountDS.Tables["Acmast"].Rows[0], trans, db);
@@ -76,7 +76,7 @@ namespace DataAccess
                 {
                     trans = con.BeginTransaction(IsolationLevel.ReadCommitted);
 
-                    if (entry == EntryEnum.New)
+                    if (entry == EntryEnum.Add)
                     {
                         NomastDB nm = new NomastDB();
                         nm.createNewAccountNumber(subAccountDS.Tables["Acmast"].Rows[0], trans, db);

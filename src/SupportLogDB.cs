@@ -19,7 +19,7 @@ namespace DataAccess
                 using (System.Data.IDbConnection dbCon = db.GetConnection())
                 {
                     dbTran = dbCon.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
-                    if (entry == EntryEnum.Normal)
+                    if (entry == EntryEnum.Add)
                     {
                         db.UpdateDataset(supportLogDS, entry, dbTran, "SupportLog", "SupportLogId");
                         db.UpdateDataForHO(supportLogDS, entry, dbTran, "SupportLog", "SupportLogId");

@@ -20,7 +20,7 @@ namespace DataAccess
             DataBase db = new DataBase();
             try
             {
-                if (entry == EntryEnum.Normal)
+                if (entry == EntryEnum.Add)
                 {
                     replanceTranNo(ds);
                 }

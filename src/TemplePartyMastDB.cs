@@ -17,7 +17,7 @@ namespace DataAccess
             try
             {
                 DataBase db = new DataBase();
-                if (entry == EntryEnum.Normal)
+                if (entry == EntryEnum.Add)
                 {
                     replanceTranNo(ds);
                 }

@@ -99,7 +99,7 @@ namespace DataAccess
                 string AppUserId = getAppUserID(myAppUserRow["AppUserName"].ToString(), tran, dataBase);
                 if (AppUserId != null && AppUserId != string.Empty)
                 {
-                    if (entry == EntryEnum.AddNew)
+                    if (entry == EntryEnum.Add)
                         retVal = false;
                     else if (AppUserId != myAppUserRow["AppUserId"].ToString())
                         retVal = false;

@@ -20,7 +20,7 @@ namespace DataAccess
             DataBase dataBase = new DataBase();
             try
             {
-                if (entry == EntryEnum.AddNew)
+                if (entry == EntryEnum.Add)
                     replanceTranNo(userMenuItemDS);
 
                 dataBase.prepareDsForUpdation(userMenuItemDS, "AppUser", entry);

@@ -21,7 +21,7 @@ namespace DataAccess
 
             try
             {   //Replace tran no if entry mode is new..
-                if (entry == EntryEnum.New)
+                if (entry == EntryEnum.Add)
                     replanceTranNo(userRoleDS);
 
                 //Prepare dataset for update by adding type column

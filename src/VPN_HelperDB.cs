@@ -349,7 +349,7 @@ namespace DataAccess
                 using (IDbConnection cnn = dataBase.GetConnection())
                 {
                     tran = cnn.BeginTransaction(IsolationLevel.ReadCommitted);
-                    dataBase.UpdateDataset(dataForBranchDS, EntryEnum.Insert, tran);
+                    dataBase.UpdateDataset(dataForBranchDS, EntryEnum.Add, tran);
                     tran.Commit();
                     isSuccess = true;
                 }
@@ -367,7 +367,7 @@ namespace DataAccess
         public void prepareDSForUpdation(DataSet distDS)
         {
             DataBase dataBase = new DataBase();
-            dataBase.prepareDsForUpdation(distDS, "DataForBR", EntryEnum.Insert);
+            dataBase.prepareDsForUpdation(distDS, "DataForBR", EntryEnum.Add);
         }
 
         public DataSet getDistDataForBR(string strNotifyId, string strDistLocId)

@@ -39,7 +39,7 @@ namespace DataAccess
 
                     //Update the dataset using the params passed
                     //to the function..
-                    db.UpdateDataset(ds, EntryEnum.New, trans);
+                    db.UpdateDataset(ds, EntryEnum.Add, trans);
 
                     //Testing OK || no exception smooth Rollback the trans
                     trans.Rollback();

@@ -20,7 +20,7 @@ namespace DataAccess
 
                 // Update
           dataBase.TrackUpdate(ds, entry, tran, "Billmast", "BillmastId");
-                if (entry == EntryEnum.Insert)
+                if (entry == EntryEnum.Add)
                 {
                     nomastDb.createNewTransactionNumber(ds.Tables["Billmast"].Rows[0], "BillNo", "Dt", tran, dataBase);
                     replaceRefNo(ds, tran, dataBase);

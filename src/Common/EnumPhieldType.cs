@@ -1,0 +1,11 @@
+namespace Common
+{
+    /// <summary>
+    /// The field that an item was found by.
+    /// </summary>
+    public enum EnumPhieldType
+    {
+        ITNAME,
+        CITCODE
+    }
+}

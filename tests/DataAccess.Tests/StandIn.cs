@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Common;
+using SqlServerStandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DataAccess.Tests
+{
+    /// <summary>
+    /// Each test starts on an empty SQL Server stand-in and a logged-in session.
+    /// </summary>
+    public abstract class StandInTest
+    {
+        protected const string Catalog = "BackOffice";
+
+        protected StandInTest()
+        {
+            StandInServer.Clear();
+            Settings.locationInfo = new LocationInfo { locationID = "L1", SecID = "S1", yearStartDt = "2026-04-01", yearEndDt = "2027-03-31", isCore = (int)EnumIsCore.Core };
+            Settings.companyInfo = new CompanyInfo { ActivePHID = "001", aiscustomerID = "C9", hoLocID = "HO" };
+            Settings.userInfo = new UserInfo { userId = "U1", homeLocId = "L1", ruleSetId = "RS1" };
+            Settings.softwareInfo = new SoftwareInfo { softwareId = "7", IsPDataInSameDB = 1 };
+            Settings.generalSetting = new GeneralSetting { lang = "EN" };
+        }
+
+        /// <summary>
+        /// Loads a table: its columns as "A,B,C" (a column takes the type of its first value), then the values row by row.
+        /// </summary>
+        protected static DataTable Load(string tableName, string columns, params object[] values)
+        {
+            string[] names = columns.Split(',');
+            DataTable table = new DataTable(tableName);
+            for (int i = 0; i < names.Length; i++)
+            {
+                object first = values.Length > i ? values[i] : null;
+                table.Columns.Add(names[i], first == null || first is DBNull ? typeof(string) : first.GetType());
+            }
+            for (int i = 0; i + names.Length <= values.Length; i += names.Length)
+            {
+                table.Rows.Add(values.Skip(i).Take(names.Length).Select(v => v ?? DBNull.Value).ToArray());
+            }
+            DataSet ds = new DataSet();
+            ds.Tables.Add(table);
+            StandInServer.Load(Catalog, ds);
+            return table;
+        }
+
+        /// <summary>The new ids that GetNewPrimaryID(Small), GetNewSequenceID and GetTranNo hand out.</summary>
+        protected static void LoadIds(string newId)
+        {
+            Load("GetNewPrimaryID", "returnId", newId);
+            Load("GetNewPrimaryIDSmall", "returnId", newId);
+            Load("GetNewSequenceID", "returnId", "7");
+            Load("GetTranNo", "newnoC", "TN5");
+        }
+
+        protected static IList<LoggedCommand> Log
+        {
+            get { return StandInServer.Log; }
+        }
+
+        /// <summary>The commands whose text holds the given words, in order.</summary>
+        protected static List<LoggedCommand> Sent(string words)
+        {
+            return Log.Where(c => c.CommandText.IndexOf(words, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+        }
+
+        protected static object Param(LoggedCommand command, string name)
+        {
+            return command.Parameters.First(p => string.Equals(p.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
+        }
+    }
+}
