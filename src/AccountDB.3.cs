@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
+using Common;
 
 namespace DataAccess
 {

@@ -6,6 +6,7 @@ using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using Config = VPNConnectionService.ConfigVpnConnection;
+using Common;
 
 namespace DataAccess
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
+using Common;
 
 namespace DataAccess
 {

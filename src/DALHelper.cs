@@ -6,6 +6,7 @@ namespace DataAccess
     using System.Data.SqlClient;
     using System.Collections.Generic;
     using System.Runtime.InteropServices;
+    using Common;
 
     public class DALHelper
     {

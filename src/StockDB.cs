@@ -12,6 +12,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Resources;
 using Microsoft.Practices.EnterpriseLibrary.Data;
+using Common;
 
 #endregion
 

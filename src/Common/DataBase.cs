@@ -94,6 +94,11 @@ namespace Common
             database.AddInParameter(command, name, dbType, value);
         }
 
+        public void addInParameter(DbCommand command, string name, DbType dbType)
+        {
+            database.AddInParameter(command, name, dbType, null);
+        }
+
         public void addOutParameter(DbCommand command, string name, DbType dbType, int size)
         {
             database.AddOutParameter(command, name, dbType, size);

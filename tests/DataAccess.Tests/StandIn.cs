@@ -74,4 +74,30 @@ namespace DataAccess.Tests
             return command.Parameters.First(p => string.Equals(p.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
         }
     }
+
+    /// <summary>
+    /// The values of a logged INSERT by column name.
+    /// </summary>
+    public class LoggedInsert
+    {
+        private readonly LoggedCommand command;
+        private readonly string[] columns;
+
+        public LoggedInsert(LoggedCommand command)
+        {
+            this.command = command;
+            string text = command.CommandText;
+            int open = text.IndexOf('(');
+            columns = text.Substring(open + 1, text.IndexOf(')') - open - 1).Split(',').Select(c => c.Trim(' ', '[', ']')).ToArray();
+        }
+
+        public object this[string column]
+        {
+            get
+            {
+                int i = Array.FindIndex(columns, c => string.Equals(c, column, StringComparison.OrdinalIgnoreCase));
+                return command.Parameters[i].Value;
+            }
+        }
+    }
 }
