@@ -143,7 +143,7 @@ namespace DataAccess
             {
                 acSubId = " And AcRefSum.AcSubId='" + EscapeSqlValue(acSubId) + "'";
             }
-            string strSql = "SELECT AcRefSum.AcMastId, AcRefSum.AcSubId, AcRefSum.AcRefMastid, AcRefSum.Bal FROM  " + Settings.dbNoLockString + "  AcRefSum " +
+            string strSql = "SELECT AcRefSum.AcMastId, AcRefSum.AcSubId, AcRefSum.AcRefMastid, AcRefSum.Bal FROM AcRefSum " + Settings.dbNoLockString + " " +
                               "Where AcRefSum.AcMastId='" + EscapeSqlValue(acMastId) + "' " + acSubId + " " +
                               "And Bal<>0 and AcRefSum.AcRefMastid IS NULL";
 

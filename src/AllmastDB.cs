@@ -175,7 +175,7 @@ namespace DataAccess
 			bool isValid = true;
             if (myAllMastRow["Name"].ToString()!= string.Empty )
             {
-                string tmpAllmastid = getByName(Common.Utility.CleanString(myAllMastRow["Name"].ToString()), myAllMastRow["EntityID"].ToString(),tran,dataBase);
+                string tmpAllmastid = getByName(myAllMastRow["Name"].ToString(), myAllMastRow["EntityID"].ToString(),tran,dataBase);
                if (tmpAllmastid != null && tmpAllmastid!=string.Empty)
                 {
                     if (entry == Common.EntryEnum.Add)

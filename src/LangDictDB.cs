@@ -91,7 +91,7 @@ namespace DataAccess
 			bool isValid = true;
 			if(myLangDictRow["EngWord"].ToString() != string.Empty)
 			{
-				string existingLangDictId = this.getLangDictIdByEngWord(Utility.CleanString(myLangDictRow["EngWord"].ToString()), tran, dataBase);
+				string existingLangDictId = this.getLangDictIdByEngWord(myLangDictRow["EngWord"].ToString(), tran, dataBase);
 				if (existingLangDictId != null && existingLangDictId != string.Empty)
 				{
 					if (entry == EntryEnum.Add)

@@ -34,7 +34,6 @@ namespace DataAccess {
 			strFin += e.Substring ( eLen - 2, 2 );
 			string strFinSql = "INSERT INTO FinPeriod (FinPeriodId,YearStartDt,YearEndDt,LocId,EDt,phid) VALUES ('" + strFin + "','" + stdate + "','" + enddate + "','" + Common.Settings.locationInfo.locationID + "','" + strEDt + "','" + Common.Settings.locationInfo.locationID + "')";
 
-			ds.Tables[ "LogMast" ].Rows[ 0 ][ "LogDesc" ] = ds.Tables[ "locSec" ].Rows[ 0 ][ "locSecId" ];
 			dBase.prepareDsForUpdation ( ds, "locSec", entry );
 			DataSet dsTemp;
 			IDbTransaction tran = null;
@@ -42,6 +41,7 @@ namespace DataAccess {
 				using (IDbConnection connection = dBase.GetConnection ()) {
 					tran = connection.BeginTransaction ( IsolationLevel.ReadCommitted );
 					dBase.TrackUpdate ( ds, entry, tran, "locSec", "locSecId" );
+					ds.Tables[ "LogMast" ].Rows[ 0 ][ "LogDesc" ] = ds.Tables[ "locSec" ].Rows[ 0 ][ "locSecId" ];
 					dBase.UpdateDataset ( ds, entry, tran, "locSec", "locSecId" );
 					dBase.UpdateDataForHO ( ds, entry, tran, "locSec", "locSecId" );
 					dsTemp = dBase.ExecuteDataset ( tran, CommandType.Text, strFinCheck );

@@ -139,7 +139,7 @@ namespace DataAccess
         public string getPrimaryKeyCONSTRAINT_NAME(string tablename)
         {
             string sqlCmd = "SELECT CONSTRAINT_NAME FROM INFORMATION_SCHEMA.TABLE_CONSTRAINTS  " +
-                            "WHERE CONSTRAINT_TYPE = 'PRIMARY KEY' AND TABLE_NAME = '" + (tablename ?? string.Empty).Replace("'", "''") + "' AND TABLE_SCHEMA ='" + Settings.dbFuncPfix + "'";
+                            "WHERE CONSTRAINT_TYPE = 'PRIMARY KEY' AND TABLE_NAME = '" + (tablename ?? string.Empty).Replace("'", "''") + "' AND TABLE_SCHEMA ='" + Settings.dbFuncPfix.TrimEnd('.') + "'";
             DataBase db = new DataBase();
             Object primaryKeyCONSTRAINT_NAME;
 

@@ -15,7 +15,7 @@ namespace Common
         /// </summary>
         public static string CleanDate(string date)
         {
-            return DateTime.Parse(date).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            return string.IsNullOrEmpty(date) ? date : DateTime.Parse(date).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
 
         /// <summary>

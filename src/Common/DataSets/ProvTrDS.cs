@@ -10,10 +10,12 @@ namespace Common
         public ProvTrDS()
         {
             DataSetName = "ProvTrDS";
-            DataSetSchema.addTable(this, "ProvTrMast", "ProvTrMastId", "VcTypeId", "BillMastId", "FromDt:DateTime", "ToDt:DateTime",
+            DataTable provTrMast = DataSetSchema.addTable(this, "ProvTrMast", "ProvTrMastId", "VcTypeId", "BillMastId", "FromDt:DateTime", "ToDt:DateTime",
                 "BillNo", "Dt:DateTime", "NoMastId", "NoEntryType:int", "Pfix", "Vcno:int", "Sfix", "SecId");
-            DataSetSchema.addTable(this, "BillMast", "BillMastId", "VcTypeId", "BillNo", "Dt:DateTime", "NoMastId", "NoEntryType:int",
+            DataTable billMast = DataSetSchema.addTable(this, "BillMast", "BillMastId", "VcTypeId", "BillNo", "Dt:DateTime", "NoMastId", "NoEntryType:int",
                 "Pfix", "Vcno:int", "Sfix", "SecId");
+            provTrMast.PrimaryKey = new DataColumn[] { provTrMast.Columns[0] };
+            billMast.PrimaryKey = new DataColumn[] { billMast.Columns[0] };
             DataSetSchema.addLogMast(this);
         }
     }

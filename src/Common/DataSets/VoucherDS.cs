@@ -10,8 +10,9 @@ namespace Common
         public VoucherDS()
         {
             DataSetName = "VoucherDS";
-            DataSetSchema.addTable(this, "Billmast", "BillmastId", "BillNo", "Dt:DateTime", "RefNo", "TotDr:decimal", "TotCr:decimal", "AcSubId",
+            DataTable billmast = DataSetSchema.addTable(this, "Billmast", "BillmastId", "BillNo", "Dt:DateTime", "RefNo", "TotDr:decimal", "TotCr:decimal", "AcSubId",
                 "VcTypeId", "VcTypeSubId", "NoMastId", "NoEntryType:int", "Pfix", "Vcno:int", "Sfix", "SecId");
+            billmast.PrimaryKey = new DataColumn[] { billmast.Columns[0] };
             DataSetSchema.addTable(this, "ItRefMast", "ItRefMastId");
             DataTable acRefMast = DataSetSchema.addTable(this, "AcRefMast", "AcRefMastId", "RefNo", "BillMastId", "AcMastId", "VoucherId");
             acRefMast.PrimaryKey = new DataColumn[] { acRefMast.Columns[0] };
