@@ -11,18 +11,6 @@ namespace DataAccess.Tests
     /// </summary>
     public class AccountGroupTests : StandInTest
     {
-        /// <summary>Adds a row to a typed table from name, value pairs.</summary>
-        private static DataRow Row(DataTable table, params object[] pairs)
-        {
-            DataRow row = table.NewRow();
-            for (int i = 0; i < pairs.Length; i += 2)
-            {
-                row[(string)pairs[i]] = pairs[i + 1];
-            }
-            table.Rows.Add(row);
-            return row;
-        }
-
         /// <summary>A caller's plain DataSet of one new row; a null value makes an int column left for the save to fill.</summary>
         private static DataSet Plain(string table, string columns, params object[] values)
         {
@@ -55,11 +43,6 @@ namespace DataAccess.Tests
             return ds;
         }
 
-        private static string Sql(string words)
-        {
-            return Sent(words).Single().CommandText;
-        }
-
         [Fact]
         public void SavingANewGroupStampsItsTranNoAndLogsItsName()
         {
@@ -69,11 +52,11 @@ namespace DataAccess.Tests
 
             Assert.True(new AccountGroupDB().post(ds, EntryEnum.Add));
 
-            LoggedInsert group = new LoggedInsert(Sent("INSERT INTO [Acmast]").Single());
+            LoggedInsert group = Inserted("Acmast");
             Assert.Equal("G1", group["AcMastId"]);
             Assert.Equal("TN5", group["TNO"]);
             Assert.Equal("L1", group["LocId"]);
-            LoggedInsert log = new LoggedInsert(Sent("INSERT INTO [LogMast]").Single());
+            LoggedInsert log = Inserted("LogMast");
             Assert.Equal("Deposits", log["LogDesc"]);
             Assert.Equal("G1", log["FactTableId"]);
             Assert.Equal("G1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
@@ -94,7 +77,7 @@ namespace DataAccess.Tests
 
             Assert.True(new AccountGroupDB().post(ds, EntryEnum.Edit));
 
-            LoggedInsert link = new LoggedInsert(Sent("INSERT INTO [AcList]").Single());
+            LoggedInsert link = Inserted("AcList");
             Assert.Equal("N1", link["AcListId"]);
             Assert.Equal("G2", link["AcParentId"]);
             Assert.Equal("A7", link["AcMastId"]);
@@ -111,13 +94,13 @@ namespace DataAccess.Tests
 
             Assert.True(new SubAccountDB().post(ds, EntryEnum.Add));
 
-            LoggedInsert account = new LoggedInsert(Sent("INSERT INTO [Acmast]").Single());
+            LoggedInsert account = Inserted("Acmast");
             Assert.Equal("0012", account["Account"]);
             Assert.Equal("L1", account["LocId"]);
-            LoggedInsert extra = new LoggedInsert(Sent("INSERT INTO [AcExtra]").Single());
+            LoggedInsert extra = Inserted("AcExtra");
             Assert.Equal("S1", extra["AcMastId"]);
             Assert.Equal("S1", extra["AcSubBaseId"]);
-            Assert.Equal("0012", new LoggedInsert(Sent("INSERT INTO [LogMast]").Single())["LogDesc"]);
+            Assert.Equal("0012", Inserted("LogMast")["LogDesc"]);
             Assert.Equal("S1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
         }
 
@@ -186,7 +169,7 @@ namespace DataAccess.Tests
             Assert.True(new AcPartyHeadDB().post(ds, EntryEnum.Add));
 
             Assert.EndsWith("where AcPartyHead.AcPartyHdPfix ='MEM'", Sql("SELECT AcPartyHeadId"));
-            LoggedInsert head = new LoggedInsert(Sent("INSERT INTO [AcPartyHead]").Single());
+            LoggedInsert head = Inserted("AcPartyHead");
             Assert.Equal("P1", head["AcPartyHeadId"]);
             Assert.Equal(0, head["R"]);
             Assert.Equal("L1", head["LocId"]);
@@ -214,10 +197,10 @@ namespace DataAccess.Tests
 
             Assert.True(new AcUnicodeDB().post(ds, EntryEnum.Add));
 
-            LoggedInsert name = new LoggedInsert(Sent("INSERT INTO [AcUnicode]").Single());
+            LoggedInsert name = Inserted("AcUnicode");
             Assert.Equal("A1", name["AcMastId"]);
             Assert.Equal("L1", name["LocId"]);
-            Assert.Equal("U1", new LoggedInsert(Sent("INSERT INTO [LogMast]").Single())["FactTableId"]);
+            Assert.Equal("U1", Inserted("LogMast")["FactTableId"]);
             Assert.Equal("U1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
         }
 
@@ -255,13 +238,13 @@ namespace DataAccess.Tests
             Assert.True(new BranchAcDB().post(ds, EntryEnum.Add));
 
             Assert.EndsWith("AcMast.AcparentId ='H1' AND  AcMast.Account ='0012'", Sql("SELECT Acmast.AcMastId from AcMast"));
-            LoggedInsert account = new LoggedInsert(Sent("INSERT INTO [Acmast]").Single());
+            LoggedInsert account = Inserted("Acmast");
             Assert.Equal("C9_H1_B_B_BR_12_", account["AcMastId"]);
             Assert.Equal("0012", account["Account"]);
-            LoggedInsert extra = new LoggedInsert(Sent("INSERT INTO [AcExtra]").Single());
+            LoggedInsert extra = Inserted("AcExtra");
             Assert.Equal("C9_H1_B_B_BR_12_", extra["AcMastId"]);
             Assert.Equal("C9_H1_B_B_BR_12_", extra["AcSubBaseId"]);
-            Assert.Equal("C9_H1_B_B_BR_12_", new LoggedInsert(Sent("INSERT INTO [LogMast]").Single())["FactTableId"]);
+            Assert.Equal("C9_H1_B_B_BR_12_", Inserted("LogMast")["FactTableId"]);
             Assert.Equal("C9_H1_B_B_BR_12_", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
         }
 
@@ -285,11 +268,11 @@ namespace DataAccess.Tests
 
             Assert.True(new ElementAcDB().post(ds, EntryEnum.Add));
 
-            LoggedInsert link = new LoggedInsert(Sent("INSERT INTO [ElementAc]").Single());
+            LoggedInsert link = Inserted("ElementAc");
             Assert.Equal("A5", link["VoAcMastId"]);
             Assert.Equal(0, link["R"]);
             Assert.Equal("L1", link["LocId"]);
-            LoggedInsert log = new LoggedInsert(Sent("INSERT INTO [LogMast]").Single());
+            LoggedInsert log = Inserted("LogMast");
             Assert.Equal("ElementAc", log["FactTable"]);
             Assert.Equal("E1", log["FactTableId"]);
             Assert.Equal("E1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));

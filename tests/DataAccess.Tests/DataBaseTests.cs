@@ -91,7 +91,7 @@ namespace DataAccess.Tests
 
             Save(ds, EntryEnum.Add, "CommentMast", "CommentMastId");
 
-            LoggedInsert insert = new LoggedInsert(Sent("INSERT INTO [CommentMast]").Single());
+            LoggedInsert insert = Inserted("CommentMast");
             Assert.Equal("L1", insert["LocId"]);
             Assert.Equal(0, insert["R"]);
         }
@@ -110,7 +110,7 @@ namespace DataAccess.Tests
                 tran.Commit();
             }
 
-            LoggedInsert log = new LoggedInsert(Sent("INSERT INTO [LogMast]").Single());
+            LoggedInsert log = Inserted("LogMast");
             Assert.Equal("LG1", log["LogMastId"]);
             Assert.Equal("CommentMast", log["FactTable"]);
             Assert.Equal("C1", log["FactTableId"]);

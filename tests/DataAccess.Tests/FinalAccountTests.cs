@@ -24,7 +24,7 @@ namespace DataAccess.Tests
 
             Assert.True(new FinalAcDB().post(ds, EntryEnum.Add));
 
-            LoggedInsert row = new LoggedInsert(Sent("INSERT INTO [ywise]").Single());
+            LoggedInsert row = Inserted("ywise");
             Assert.Equal(900m, row["Cr"]);
             Assert.Equal(0, row["R"]);
             Assert.Equal("L1", row["LocId"]);
@@ -95,10 +95,10 @@ namespace DataAccess.Tests
 
             Assert.True(new RepAcLinkDB().post(ds, EntryEnum.Add));
 
-            LoggedInsert row = new LoggedInsert(Sent("INSERT INTO [RepAcLink]").Single());
+            LoggedInsert row = Inserted("RepAcLink");
             Assert.Equal("Interest", row["DispName"]);
             Assert.Equal("L1", row["LocId"]);
-            Assert.Equal("RL1", new LoggedInsert(Sent("INSERT INTO [LogMast]").Single())["FactTableId"]);
+            Assert.Equal("RL1", Inserted("LogMast")["FactTableId"]);
             Assert.Equal("RL1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
         }
 

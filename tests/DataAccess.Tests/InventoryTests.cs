@@ -50,7 +50,7 @@ namespace DataAccess.Tests
 
             Assert.True(new InvDALHelperDB().postOrder(ds, EntryEnum.Add));
 
-            LoggedInsert insert = new LoggedInsert(Sent("INSERT INTO [OrderMast]").Single());
+            LoggedInsert insert = Inserted("OrderMast");
             Assert.Equal("O1", insert["OrderMastId"]);
             Assert.Equal(0, insert["R"]);
             Assert.Equal("L1", insert["LocId"]);
@@ -130,11 +130,11 @@ namespace DataAccess.Tests
 
             Assert.True(new ItemLevelDB().post(ds, EntryEnum.Add));
 
-            LoggedInsert mast = new LoggedInsert(Sent("INSERT INTO [ItemLevelMast]").Single());
+            LoggedInsert mast = Inserted("ItemLevelMast");
             Assert.Equal("REF1", mast["RefNo"]);
             Assert.Equal("L1", mast["LocId"]);
-            Assert.Equal(5m, new LoggedInsert(Sent("INSERT INTO [ItemLevelDet]").Single())["MinQty"]);
-            LoggedInsert log = new LoggedInsert(Sent("INSERT INTO [LogMast]").Single());
+            Assert.Equal(5m, Inserted("ItemLevelDet")["MinQty"]);
+            LoggedInsert log = Inserted("LogMast");
             Assert.Equal("IL1", log["LogDesc"]);
             Assert.Equal("ItemLevelMast", log["FactTable"]);
             Assert.Equal("IL1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));

@@ -12,35 +12,10 @@ namespace DataAccess.Tests
     /// </summary>
     public class MasterTests : StandInTest
     {
-        private static DataRow Add(DataSet ds, string table, params object[] namesAndValues)
-        {
-            DataRow row = ds.Tables[table].NewRow();
-            for (int i = 0; i < namesAndValues.Length; i += 2)
-            {
-                row[(string)namesAndValues[i]] = namesAndValues[i + 1];
-            }
-            ds.Tables[table].Rows.Add(row);
-            return row;
-        }
-
-        private static LoggedInsert Inserted(string table)
-        {
-            return new LoggedInsert(Sent("INSERT INTO [" + table + "]").Single());
-        }
-
-        /// <summary>The saved record's LogMast row and its DataForHo record.</summary>
-        private static void AssertLoggedAndSentToHo(string table, string id, object logDesc)
-        {
-            LoggedInsert log = Inserted("LogMast");
-            Assert.Equal(new[] { table, id, logDesc }, new[] { log["FactTable"], log["FactTableId"], log["LogDesc"] });
-            LoggedCommand ho = Sent("INSERT INTO DataForHo").Single(c => table.Equals(Param(c, "@FactTable")));
-            Assert.Equal(id, Param(ho, "@FactTableId"));
-        }
-
         private static AllmastDS NewAllmast()
         {
             AllmastDS ds = new AllmastDS();
-            Add(ds, "AllMast", "AllMastId", "A1", "Name", "Rice's", "EntityId", "E1", "AllParentId", "G1", "Type", 2);
+            Row(ds.Tables["AllMast"], "AllMastId", "A1", "Name", "Rice's", "EntityId", "E1", "AllParentId", "G1", "Type", 2);
             return ds;
         }
 
@@ -162,7 +137,7 @@ namespace DataAccess.Tests
         {
             LoadIds("N1");
             TemplePartyMastDS ds = new TemplePartyMastDS();
-            Add(ds, "PartyMastTemple", "PartyMastTempleId", "T1", "PartyNo", "7", "Name", "Ravi");
+            Row(ds.Tables["PartyMastTemple"], "PartyMastTempleId", "T1", "PartyNo", "7", "Name", "Ravi");
 
             Assert.True(new TemplePartyMastDB().post(ds, EntryEnum.Add));
 
@@ -184,7 +159,7 @@ namespace DataAccess.Tests
         private static PlaceMastDS NewPlace(string id)
         {
             PlaceMastDS ds = new PlaceMastDS();
-            Add(ds, "PlaceMast", "PlaceMastId", id, "PlaceName", "Kollam", "PlaceParentId", "D1");
+            Row(ds.Tables["PlaceMast"], "PlaceMastId", id, "PlaceName", "Kollam", "PlaceParentId", "D1");
             return ds;
         }
 
@@ -213,7 +188,7 @@ namespace DataAccess.Tests
         private static PinMastDS NewPin()
         {
             PinMastDS ds = new PinMastDS();
-            Add(ds, "PinMast", "PinMastId", "N7", "PinCode", "691001", "Post", " Kollam ");
+            Row(ds.Tables["PinMast"], "PinMastId", "N7", "PinCode", "691001", "Post", " Kollam ");
             return ds;
         }
 
@@ -282,7 +257,7 @@ namespace DataAccess.Tests
         private static LocDS NewLocation()
         {
             LocDS ds = new LocDS();
-            Add(ds, "locSec", "locSecId", "B2", "Name", "Town", "YearStartDt", new DateTime(2026, 4, 1),
+            Row(ds.Tables["locSec"], "locSecId", "B2", "Name", "Town", "YearStartDt", new DateTime(2026, 4, 1),
                 "YearEndDt", new DateTime(2027, 3, 31), "EDt", new DateTime(2026, 5, 2, 10, 0, 0));
             return ds;
         }
@@ -340,7 +315,7 @@ namespace DataAccess.Tests
         private static PlCodeMastDS NewPlCode()
         {
             PlCodeMastDS ds = new PlCodeMastDS();
-            Add(ds, "Plcodemast", "PlcodemastId", "C1", "PlcodeName", "Male", "PLEntityId", "#SEX", "IntCode", 1);
+            Row(ds.Tables["Plcodemast"], "PlcodemastId", "C1", "PlcodeName", "Male", "PLEntityId", "#SEX", "IntCode", 1);
             return ds;
         }
 
@@ -384,7 +359,7 @@ namespace DataAccess.Tests
         {
             LoadIds("N1");
             PrdSlabTrDS ds = new PrdSlabTrDS();
-            Add(ds, "PrdSlabTr", "PrdSlabTrId", "S1", "Name", "Quarterly", "FLimit", 100m);
+            Row(ds.Tables["PrdSlabTr"], "PrdSlabTrId", "S1", "Name", "Quarterly", "FLimit", 100m);
 
             Assert.True(new PrdSlabTrDB().post(ds, EntryEnum.Add));
 
@@ -413,8 +388,8 @@ namespace DataAccess.Tests
         {
             LoadIds("N1");
             CalcTmpDS ds = new CalcTmpDS();
-            Add(ds, "CalcTmpM", "CalcTmpMId", "M1", "TmpName", "Interest");
-            Add(ds, "CalcTmpD", "CalcTmpDId", "D1", "CalcTmpMId", "M1", "PrcntRate", 9.5m);
+            Row(ds.Tables["CalcTmpM"], "CalcTmpMId", "M1", "TmpName", "Interest");
+            Row(ds.Tables["CalcTmpD"], "CalcTmpDId", "D1", "CalcTmpMId", "M1", "PrcntRate", 9.5m);
 
             Assert.True(new CalcTmpDB().post(ds, EntryEnum.Add));
 
@@ -430,7 +405,7 @@ namespace DataAccess.Tests
         {
             LoadIds("N1");
             CommentMastDS ds = new CommentMastDS();
-            Add(ds, "CommentMast", "CommentMastId", "C1", "Note", "call back", "FactTableId", "V1");
+            Row(ds.Tables["CommentMast"], "CommentMastId", "C1", "Note", "call back", "FactTableId", "V1");
 
             Assert.True(new CommentMastDB().post(ds, EntryEnum.Add));
 
@@ -479,7 +454,7 @@ namespace DataAccess.Tests
         {
             LoadIds("N1");
             VehicleMastDS ds = new VehicleMastDS();
-            Add(ds, "VehicleMast", "VehicleMastId", "V1", "VehicleNo", "KL-02", "VehicleName", "Van");
+            Row(ds.Tables["VehicleMast"], "VehicleMastId", "V1", "VehicleNo", "KL-02", "VehicleName", "Van");
 
             Assert.True(new VehicleMastDB().post(ds, EntryEnum.Add));
 
@@ -490,8 +465,8 @@ namespace DataAccess.Tests
         private static BillSetDS NewBillSet()
         {
             BillSetDS ds = new BillSetDS();
-            Add(ds, "AllMast", "AllMastId", "B1", "Name", "Sales", "EntityId", "#BT", "AllParentId", "G1");
-            Add(ds, "BillTypeSet", "BillTypeSetId", "S1", "AllMastId", "B1", "IsLineNar", 1);
+            Row(ds.Tables["AllMast"], "AllMastId", "B1", "Name", "Sales", "EntityId", "#BT", "AllParentId", "G1");
+            Row(ds.Tables["BillTypeSet"], "BillTypeSetId", "S1", "AllMastId", "B1", "IsLineNar", 1);
             return ds;
         }
 
@@ -573,7 +548,7 @@ namespace DataAccess.Tests
         {
             LoadIds("N1");
             TaxActDS ds = new TaxActDS();
-            Add(ds, "TaxAct", "TaxActId", "X1", "TaxCode", "1006", "Name", "Rice", "GS", "G");
+            Row(ds.Tables["TaxAct"], "TaxActId", "X1", "TaxCode", "1006", "Name", "Rice", "GS", "G");
 
             Assert.True(new TaxActDB().post(ds, EntryEnum.Add));
 

@@ -53,8 +53,8 @@ namespace DataAccess.Tests
 
             Assert.True(new NomastDB().post(ds, EntryEnum.Add));
 
-            Assert.Equal("TN5", new LoggedInsert(Sent("INSERT INTO [Nomast]").Single())["TNO"]);
-            LoggedInsert log = new LoggedInsert(Sent("INSERT INTO [LogMast]").Single());
+            Assert.Equal("TN5", Inserted("Nomast")["TNO"]);
+            LoggedInsert log = Inserted("LogMast");
             Assert.Equal(new object[] { "NM1", "Loans" }, new[] { log["FactTableId"], log["LogDesc"] });
             Assert.Equal("NM1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
         }

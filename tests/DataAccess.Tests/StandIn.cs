@@ -69,6 +69,39 @@ namespace DataAccess.Tests
             return Log.Where(c => c.CommandText.IndexOf(words, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
         }
 
+        /// <summary>The text of the one command that holds the words.</summary>
+        protected static string Sql(string words)
+        {
+            return Sent(words).Single().CommandText;
+        }
+
+        /// <summary>The one INSERT into the table.</summary>
+        protected static LoggedInsert Inserted(string table)
+        {
+            return new LoggedInsert(Sent("INSERT INTO [" + table + "]").Single());
+        }
+
+        /// <summary>The saved record's LogMast row and its DataForHo record.</summary>
+        protected static void AssertLoggedAndSentToHo(string table, string id, object logDesc)
+        {
+            LoggedInsert log = Inserted("LogMast");
+            Assert.Equal(new[] { table, id, logDesc }, new[] { log["FactTable"], log["FactTableId"], log["LogDesc"] });
+            LoggedCommand ho = Sent("INSERT INTO DataForHo").Single(c => table.Equals(Param(c, "@FactTable")));
+            Assert.Equal(id, Param(ho, "@FactTableId"));
+        }
+
+        /// <summary>Adds a row to a table from name, value pairs.</summary>
+        protected static DataRow Row(DataTable table, params object[] pairs)
+        {
+            DataRow row = table.NewRow();
+            for (int i = 0; i < pairs.Length; i += 2)
+            {
+                row[(string)pairs[i]] = pairs[i + 1];
+            }
+            table.Rows.Add(row);
+            return row;
+        }
+
         protected static object Param(LoggedCommand command, string name)
         {
             return command.Parameters.First(p => string.Equals(p.Key, name, StringComparison.OrdinalIgnoreCase)).Value;

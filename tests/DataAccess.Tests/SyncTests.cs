@@ -59,7 +59,7 @@ namespace DataAccess.Tests
 
             Assert.True(vpn.updateDataForBR(vpn.prepareDsForDataForBR(branch, "Form", "FormId", "N1")));
 
-            LoggedInsert data = new LoggedInsert(Sent("INSERT INTO [DataForBR]").Single());
+            LoggedInsert data = Inserted("DataForBR");
             Assert.Equal("BR1", data["DataForBrId"]);
             Assert.Equal("Sales.Bill", data["FactTableId"]);
             Assert.Equal("TN5", data["TNO"]);

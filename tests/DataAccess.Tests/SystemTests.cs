@@ -123,10 +123,10 @@ namespace DataAccess.Tests
             ds.Tables["Form"].Rows.Add("Sales.Bill", "bill");
             Assert.True(new FormDB().post(ds, EntryEnum.Add));
 
-            LoggedInsert form = new LoggedInsert(Sent("INSERT INTO [Form]").Single());
+            LoggedInsert form = Inserted("Form");
             Assert.Equal("Sales.Bill", form["FormId"]);
             Assert.Equal("TN5", form["TNO"]);
-            LoggedInsert log = new LoggedInsert(Sent("INSERT INTO [LogMast]").Single());
+            LoggedInsert log = Inserted("LogMast");
             Assert.Equal("LG1", log["LogMastId"]);
             Assert.Equal("Sales.Bill", log["FactTableId"]);
             Assert.Equal("Form", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTable"));
@@ -140,8 +140,8 @@ namespace DataAccess.Tests
             ds.Tables["LangDict"].Rows.Add("LD1", "Bank", "Banque", "FR");
             Assert.True(new LangDictDB().post(ds, EntryEnum.Add));
 
-            Assert.Equal("Banque", new LoggedInsert(Sent("INSERT INTO [LangDict]").Single())["LangWord"]);
-            Assert.Equal("LD1", new LoggedInsert(Sent("INSERT INTO [LogMast]").Single())["FactTableId"]);
+            Assert.Equal("Banque", Inserted("LangDict")["LangWord"]);
+            Assert.Equal("LD1", Inserted("LogMast")["FactTableId"]);
             Assert.Equal("LD1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
 
             Load("LangDict", "LangWord", "Banque");
@@ -189,10 +189,10 @@ namespace DataAccess.Tests
             ds.Tables["GQTblMast"].Rows.Add("GT1", "Acmast", "Accounts");
             Assert.True(new TableReportDB().post(ds, EntryEnum.Add));
 
-            LoggedInsert table = new LoggedInsert(Sent("INSERT INTO [GQTblMast]").Single());
+            LoggedInsert table = Inserted("GQTblMast");
             Assert.Equal("Accounts", table["Alias"]);
             Assert.Equal("TN5", table["TNO"]);
-            Assert.Equal("GT1", new LoggedInsert(Sent("INSERT INTO [LogMast]").Single())["FactTableId"]);
+            Assert.Equal("GT1", Inserted("LogMast")["FactTableId"]);
             Assert.Equal("GT1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
         }
 
@@ -217,9 +217,9 @@ namespace DataAccess.Tests
             ds.Tables["IntExportDet"].Rows.Add("ED1", "EM1", 1);
             Assert.True(new InteropDataExportDB().post(ds, EntryEnum.Add));
 
-            Assert.Equal("Tally", new LoggedInsert(Sent("INSERT INTO [IntExportMast]").Single())["Name"]);
-            Assert.Equal("EM1", new LoggedInsert(Sent("INSERT INTO [IntExportDet]").Single())["IntExportMastId"]);
-            LoggedInsert log = new LoggedInsert(Sent("INSERT INTO [LogMast]").Single());
+            Assert.Equal("Tally", Inserted("IntExportMast")["Name"]);
+            Assert.Equal("EM1", Inserted("IntExportDet")["IntExportMastId"]);
+            LoggedInsert log = Inserted("LogMast");
             Assert.Equal("Tally", log["LogDesc"]);
             Assert.Equal("EM1", log["FactTableId"]);
             Assert.Equal("EM1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
@@ -265,7 +265,7 @@ namespace DataAccess.Tests
             ds.Tables["SupportLog"].Rows.Add("SL1");
             Assert.True(new SupportLogDB().post(ds, EntryEnum.Add));
 
-            LoggedInsert row = new LoggedInsert(Sent("INSERT INTO [SupportLog]").Single());
+            LoggedInsert row = Inserted("SupportLog");
             Assert.Equal("SL1", row["SupportLogId"]);
             Assert.Equal(0, row["R"]);
             Assert.Equal("SL1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));

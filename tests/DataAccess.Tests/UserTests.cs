@@ -16,11 +16,6 @@ namespace DataAccess.Tests
             return ds;
         }
 
-        private static LoggedInsert Inserted(string table)
-        {
-            return new LoggedInsert(Sent("INSERT INTO [" + table + "]").Single());
-        }
-
         [Fact]
         public void AuthenticationAsksForTheNameAndPasswordAndHandsBackTheUser()
         {

@@ -11,18 +11,6 @@ namespace DataAccess.Tests
     /// </summary>
     public class VoucherTests : StandInTest
     {
-        /// <summary>Adds a row to a table from name, value pairs.</summary>
-        private static DataRow Row(DataTable table, params object[] pairs)
-        {
-            DataRow row = table.NewRow();
-            for (int i = 0; i < pairs.Length; i += 2)
-            {
-                row[(string)pairs[i]] = pairs[i + 1];
-            }
-            table.Rows.Add(row);
-            return row;
-        }
-
         /// <summary>The rows NomastDB reads for a manual number's configuration; chkDupli 1 checks it within the number's table.</summary>
         private static void LoadNumberConfig(int chkDupli)
         {
@@ -69,10 +57,10 @@ namespace DataAccess.Tests
 
             PostVoucher(ds);
 
-            Assert.Equal("V12A", new LoggedInsert(Sent("INSERT INTO [Billmast]").Single())["BillNo"]);
-            Assert.Equal("V12A", new LoggedInsert(Sent("INSERT INTO [AcRefMast]").Single())["RefNo"]);
-            Assert.Equal("TN9", new LoggedInsert(Sent("INSERT INTO [ItRefMast]").Single())["TNO"]);
-            LoggedInsert log = new LoggedInsert(Sent("INSERT INTO [LogMast]").Single());
+            Assert.Equal("V12A", Inserted("Billmast")["BillNo"]);
+            Assert.Equal("V12A", Inserted("AcRefMast")["RefNo"]);
+            Assert.Equal("TN9", Inserted("ItRefMast")["TNO"]);
+            LoggedInsert log = Inserted("LogMast");
             Assert.Equal("V12A", log["LogDesc"]);
             Assert.Equal("B1", log["FactTableId"]);
             Assert.Equal("B1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
@@ -109,10 +97,10 @@ namespace DataAccess.Tests
 
             Assert.True(new ProvTranDB().post(NewProvision("#401"), EntryEnum.Add));
 
-            LoggedInsert provision = new LoggedInsert(Sent("INSERT INTO [ProvTrMast]").Single());
+            LoggedInsert provision = Inserted("ProvTrMast");
             Assert.Equal("PR3", provision["BillNo"]);
             Assert.Equal("L1", provision["LocId"]);
-            Assert.Equal("PV1", new LoggedInsert(Sent("INSERT INTO [LogMast]").Single())["FactTableId"]);
+            Assert.Equal("PV1", Inserted("LogMast")["FactTableId"]);
             var sent = Sent("INSERT INTO DataForHo").Single();
             Assert.Equal("ProvTrMast", Param(sent, "@FactTable"));
             Assert.Equal("PV1", Param(sent, "@FactTableId"));
@@ -128,8 +116,8 @@ namespace DataAccess.Tests
 
             Assert.True(new ProvTranDB().post(ds, EntryEnum.Add));
 
-            Assert.Equal("PB4", new LoggedInsert(Sent("INSERT INTO [BillMast]").Single())["BillNo"]);
-            LoggedInsert log = new LoggedInsert(Sent("INSERT INTO [LogMast]").Single());
+            Assert.Equal("PB4", Inserted("BillMast")["BillNo"]);
+            LoggedInsert log = Inserted("LogMast");
             Assert.Equal("BillMast", log["FactTable"]);
             Assert.Equal("B3", log["FactTableId"]);
             Assert.Equal("B3", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
@@ -167,8 +155,8 @@ namespace DataAccess.Tests
 
             Assert.True(new CancelRuleDB().post(ds, "CancelRule", "CancelRuleId", "UPDATE Billmast SET T = 3 WHERE BillmastId = 'B1'"));
 
-            Assert.Equal(0, new LoggedInsert(Sent("INSERT INTO [CancelRule]").Single())["R"]);
-            Assert.Equal("CR1", new LoggedInsert(Sent("INSERT INTO [LogMast]").Single())["FactTableId"]);
+            Assert.Equal(0, Inserted("CancelRule")["R"]);
+            Assert.Equal("CR1", Inserted("LogMast")["FactTableId"]);
             Assert.Single(Sent("UPDATE Billmast SET T = 3"));
             Assert.Equal("UPDATE AcMast SET BillMastId = null,IsClosed = 0,  Edt ='2026-05-02 10:30:00' WHERE AcMast.BillmastId = 'B1'", Sql("UPDATE AcMast"));
             Assert.Contains("WHERE T = 0 and EDt='2026-05-02 10:30:00'", Sql("Select * from AcMast"));
@@ -217,11 +205,6 @@ namespace DataAccess.Tests
                 tran.Commit();
             }
             Assert.Equal("SELECT AcmastId FROM Acmast WITH (UPDLOCK ROWLOCK) WHERE AcmastId IN('S1','S''2')", Log.Single().CommandText);
-        }
-
-        private static string Sql(string words)
-        {
-            return Sent(words).Single().CommandText;
         }
     }
 }
