@@ -56,10 +56,7 @@ namespace DataAccess.Tests
             Assert.Equal("G1", group["AcMastId"]);
             Assert.Equal("TN5", group["TNO"]);
             Assert.Equal("L1", group["LocId"]);
-            LoggedInsert log = Inserted("LogMast");
-            Assert.Equal("Deposits", log["LogDesc"]);
-            Assert.Equal("G1", log["FactTableId"]);
-            Assert.Equal("G1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
+            AssertLoggedAndSentToHo("Acmast", "G1", "Deposits");
         }
 
         [Fact]

@@ -134,10 +134,7 @@ namespace DataAccess.Tests
             Assert.Equal("REF1", mast["RefNo"]);
             Assert.Equal("L1", mast["LocId"]);
             Assert.Equal(5m, Inserted("ItemLevelDet")["MinQty"]);
-            LoggedInsert log = Inserted("LogMast");
-            Assert.Equal("IL1", log["LogDesc"]);
-            Assert.Equal("ItemLevelMast", log["FactTable"]);
-            Assert.Equal("IL1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
+            AssertLoggedAndSentToHo("ItemLevelMast", "IL1", "IL1");
         }
 
         [Fact]

@@ -60,10 +60,7 @@ namespace DataAccess.Tests
             Assert.Equal("V12A", Inserted("Billmast")["BillNo"]);
             Assert.Equal("V12A", Inserted("AcRefMast")["RefNo"]);
             Assert.Equal("TN9", Inserted("ItRefMast")["TNO"]);
-            LoggedInsert log = Inserted("LogMast");
-            Assert.Equal("V12A", log["LogDesc"]);
-            Assert.Equal("B1", log["FactTableId"]);
-            Assert.Equal("B1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
+            AssertLoggedAndSentToHo("Billmast", "B1", "V12A");
         }
 
         [Fact]
