@@ -22,15 +22,20 @@ namespace DataAccess.Tests
             return ds;
         }
 
-        private static void Save(DataSet ds, EntryEnum entry, string table, string id)
+        private static void InTransaction(Action<DataBase, IDbTransaction> work)
         {
             DataBase db = new DataBase();
             using (IDbConnection con = db.GetConnection())
             {
                 IDbTransaction tran = con.BeginTransaction();
-                db.UpdateDataset(ds, entry, tran, table, id);
+                work(db, tran);
                 tran.Commit();
             }
+        }
+
+        private static void Save(DataSet ds, EntryEnum entry, string table, string id)
+        {
+            InTransaction((db, tran) => db.UpdateDataset(ds, entry, tran, table, id));
         }
 
         [Fact]
@@ -101,14 +106,11 @@ namespace DataAccess.Tests
         {
             LoadIds("LG1");
             CommentMastDS ds = NewComment("C1");
-            DataBase db = new DataBase();
-            using (IDbConnection con = db.GetConnection())
+            InTransaction((db, tran) =>
             {
-                IDbTransaction tran = con.BeginTransaction();
                 db.TrackUpdate(ds, EntryEnum.Edit, tran, "CommentMast", "CommentMastId");
                 db.UpdateDataset(ds, EntryEnum.Edit, tran, "CommentMast", "CommentMastId");
-                tran.Commit();
-            }
+            });
 
             LoggedInsert log = Inserted("LogMast");
             Assert.Equal("LG1", log["LogMastId"]);
@@ -123,13 +125,7 @@ namespace DataAccess.Tests
         {
             LoadIds("HO1");
             CommentMastDS ds = NewComment("C1");
-            DataBase db = new DataBase();
-            using (IDbConnection con = db.GetConnection())
-            {
-                IDbTransaction tran = con.BeginTransaction();
-                db.UpdateDataForHO(ds, EntryEnum.Add, tran, "CommentMast", "CommentMastId");
-                tran.Commit();
-            }
+            InTransaction((db, tran) => db.UpdateDataForHO(ds, EntryEnum.Add, tran, "CommentMast", "CommentMastId"));
 
             var sent = Sent("INSERT INTO DataForHo").Single();
             Assert.Equal("HO1", Param(sent, "@DataForHoId"));
