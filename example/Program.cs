@@ -38,8 +38,8 @@ namespace BackOfficeExample
             acmast["TNO"] = "T1";
             acmast["EDt"] = DateTime.Now;
             account.Tables["Acmast"].Rows.Add(acmast);
-            account.Tables["AcHdExtra"].Rows.Add(account.Tables["AcHdExtra"].NewRow());
-            account.Tables["P20AcHdExtra"].Rows.Add(account.Tables["P20AcHdExtra"].NewRow());
+            account.Tables["AcHdExtra"].Rows.Add(null, "A100");
+            account.Tables["P20AcHdExtra"].Rows.Add(null, "A100");
             AccountDB accountDB = new AccountDB();
             Console.WriteLine("Saved: " + accountDB.post(account, EntryEnum.Add));
 

@@ -107,7 +107,8 @@ namespace Common
 
         #region - - - Tracking - - -
         /// <summary>
-        /// Adds the change's log row to the DataSet's LogMast table; UpdateDataset writes it, and the caller fills its LogDesc.
+        /// Makes the change's log row the only row of the DataSet's LogMast table; UpdateDataset writes it, and the caller
+        /// fills its LogDesc (Rows[0]).
         /// </summary>
         public void TrackUpdate(DataSet ds, EntryEnum entry, IDbTransaction transaction, string tableName, string idColumn)
         {
@@ -130,7 +131,9 @@ namespace Common
                 return;
             }
             DataTable logMast = ds.Tables[logTable] ?? DataSetSchema.addLogMast(ds);
+            logMast.Clear();
             DataRow record = table.Rows[0];
+            bool written = record.RowState == DataRowState.Added || record.RowState == DataRowState.Modified;
             DataRow log = logMast.NewRow();
             log["LogMastId"] = new ControlDB().newPrimaryIDSmall(logTable);
             log["FactTable"] = table.TableName;
@@ -141,7 +144,7 @@ namespace Common
             log["LocId"] = locId;
             log["PHID"] = phId;
             log["TNO"] = fieldOf(record, "TNO");
-            log["EDt"] = table.Columns.Contains("EDt") && fieldOf(record, "EDt") != DBNull.Value ? fieldOf(record, "EDt") : GetEntrydt();
+            log["EDt"] = written && fieldOf(record, "EDt") != DBNull.Value ? fieldOf(record, "EDt") : GetEntrydt();
             log["R"] = 0;
             log["T"] = 0;
             logMast.Rows.Add(log);

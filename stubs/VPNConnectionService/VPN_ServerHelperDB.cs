@@ -1,14 +1,17 @@
 // Plain stand-in for the head office's service (which these machines don't have), not the service.
 // A call that names a class (with namespace), a method and its parameters runs that method by
 // reflection in this process, so the head office's database is the same SQL Server stand-in.
+// A class not in this process, such as the head office's business class BusinessRules.VPN_Helper,
+// hands on to the DataAccess class of its name with the suffix DB (DataAccess.VPN_HelperDB), as the
+// head office's business classes do.
 // The other members answer plainly from what they are given: data sent is accepted when its first
-// table has rows, the service is reachable, the server's time is the local time.
-// getUpdateDSDataForHoByID names no class or method and this stand-in keeps nothing of what was
-// sent, so its plain answer is an empty DataSet.
+// table has rows and kept for as long as the process runs, so that getUpdateDSDataForHoByID answers
+// the DataSet that a sent row carried; the service is reachable, the server's time is the local time.
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 
@@ -25,11 +28,16 @@ namespace VPNConnectionService
         private const string serverDtFormat = "yyyy/MM/dd HH:mm:ss";
 
         /// <summary>
+        /// The rows of DataForHo and DataPForHo received, by their id.
+        /// </summary>
+        private static readonly Dictionary<string, DataRow> sentRows = new Dictionary<string, DataRow>();
+
+        /// <summary>
         /// Sends a row of DataForHo; accepted when the first table has a row.
         /// </summary>
         public bool sendDataForHO(DataSet dataForHoDS)
         {
-            return hasRows(dataForHoDS);
+            return keep(dataForHoDS, "DataForHoId");
         }
 
         /// <summary>
@@ -37,7 +45,7 @@ namespace VPNConnectionService
         /// </summary>
         public bool sendDataPForHO(DataSet dataPForHoDS)
         {
-            return hasRows(dataPForHoDS);
+            return keep(dataPForHoDS, "DataPForHoId");
         }
 
         /// <summary>
@@ -169,24 +177,12 @@ namespace VPNConnectionService
         }
 
         /// <summary>
-        /// Sends data to the head office's business layer: "True" when the first DataSet given has a row
-        /// in its first table, else "False".
+        /// Sends data to the head office's business layer: runs the named method and hands back its result as a string.
         /// </summary>
         public string saveToBusiness(string classWithNamespace, string methodName, object[] objParameters)
         {
-            DataSet sent = null;
-            if (objParameters != null)
-            {
-                foreach (object parameter in objParameters)
-                {
-                    sent = parameter as DataSet;
-                    if (sent != null)
-                    {
-                        break;
-                    }
-                }
-            }
-            return hasRows(sent).ToString(CultureInfo.InvariantCulture);
+            bool returnsVoid;
+            return toText(run(classWithNamespace, methodName, copyOf(objParameters), out returnsVoid));
         }
 
         /// <summary>
@@ -233,16 +229,45 @@ namespace VPNConnectionService
         }
 
         /// <summary>
-        /// The head office's update data of a DataForHo row: an empty DataSet here.
+        /// The DataSet that the DataForHo row of that id carried in ByteData; an empty DataSet for an id never sent.
         /// </summary>
         public DataSet getUpdateDSDataForHoByID(string strDataForHoId)
         {
-            return new DataSet();
+            DataSet updateDS = new DataSet();
+            DataRow sent;
+            lock (sentRows)
+            {
+                sentRows.TryGetValue(strDataForHoId ?? string.Empty, out sent);
+            }
+            if (sent != null && sent.Table.Columns.Contains("ByteData") && !sent.IsNull("ByteData"))
+            {
+                updateDS.ReadXml(new MemoryStream((byte[])sent["ByteData"]), XmlReadMode.ReadSchema);
+            }
+            return updateDS;
         }
 
         private static bool hasRows(DataSet ds)
         {
             return ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0;
+        }
+
+        /// <summary>
+        /// Accepts the data sent when its first table has rows, and keeps each row by its id.
+        /// </summary>
+        private static bool keep(DataSet ds, string idColumn)
+        {
+            if (!hasRows(ds))
+            {
+                return false;
+            }
+            lock (sentRows)
+            {
+                foreach (DataRow row in ds.Tables[0].Rows)
+                {
+                    sentRows[row[idColumn].ToString()] = row;
+                }
+            }
+            return true;
         }
 
         /// <summary>
@@ -291,20 +316,20 @@ namespace VPNConnectionService
             {
                 throw new ArgumentException("No class named.", "classWithNamespace");
             }
-            Type type = Type.GetType(classWithNamespace, false);
-            if (type != null)
+            string dataClass = "DataAccess." + classWithNamespace.Substring(classWithNamespace.LastIndexOf('.') + 1) + "DB";
+            foreach (string name in new[] { classWithNamespace, dataClass })
             {
-                return type;
-            }
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                type = assembly.GetType(classWithNamespace, false);
+                Type type = Type.GetType(name, false);
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    type = type ?? assembly.GetType(name, false);
+                }
                 if (type != null)
                 {
                     return type;
                 }
             }
-            throw new TypeLoadException("No loaded assembly has the class '" + classWithNamespace + "'.");
+            throw new TypeLoadException("No loaded assembly has the class '" + classWithNamespace + "' or '" + dataClass + "'.");
         }
 
         /// <summary>

@@ -91,6 +91,9 @@ namespace DataAccess.Tests
             Assert.Equal(2, Sent("DELETE FROM [AcList]").Count);
             Assert.Single(Inserts("AcList"));
             Assert.Equal(1, Param(Sent("UPDATE [Acmast]")[1], "@p" + ds.Tables["Acmast"].Columns["R"].Ordinal));
+            Assert.Empty(Sent("UPDATE [LogMast]"));
+            Assert.Equal(new object[] { (int)EntryEnum.Edit, (int)EntryEnum.Delete }, Inserts("LogMast").Select(l => l["EntryType"]));
+            Assert.All(Inserts("LogMast"), l => Assert.Equal("Cash in hand", l["LogDesc"]));
         }
 
         [Fact]

@@ -106,6 +106,8 @@ namespace DataAccess.Tests
         {
             LoadIds("LG1");
             CommentMastDS ds = NewComment("C1");
+            ds.Tables["CommentMast"].Rows[0]["EDt"] = new DateTime(2020, 1, 1);
+            ds.AcceptChanges();
             InTransaction((db, tran) =>
             {
                 db.TrackUpdate(ds, EntryEnum.Edit, tran, "CommentMast", "CommentMastId");
@@ -118,6 +120,7 @@ namespace DataAccess.Tests
             Assert.Equal("C1", log["FactTableId"]);
             Assert.Equal((int)EntryEnum.Edit, log["EntryType"]);
             Assert.Equal("U1", log["UId"]);
+            Assert.True((DateTime)log["EDt"] > DateTime.Today.AddDays(-1), "an unchanged record is logged at the entry date");
         }
 
         [Fact]

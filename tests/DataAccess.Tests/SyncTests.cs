@@ -12,13 +12,25 @@ namespace DataAccess.Tests
     /// </summary>
     public class SyncTests : StandInTest
     {
+        private static byte[] FormData(string formId, string remark)
+        {
+            FormDS form = new FormDS();
+            form.Tables["Form"].Rows.Add(formId, remark);
+            MemoryStream data = new MemoryStream();
+            form.WriteXml(data, XmlWriteMode.WriteSchema);
+            return data.ToArray();
+        }
+
         [Fact]
         public void ThePendingRowIsSentToTheHeadOfficeAndMarkedSynced()
         {
-            Load("DataForHo", "DataForHoId,FactTable,EDt",
-                "HO7", "Acmast", new DateTime(2026, 5, 3, 10, 20, 30), "HO8", "Acmast", new DateTime(2026, 5, 4));
+            Load("DataForHo", "DataForHoId,FactTable,EDt,ByteData",
+                "HO7", "Acmast", new DateTime(2026, 5, 3, 10, 20, 30), FormData("Sales.Bill", "bill"), "HO8", "Acmast", new DateTime(2026, 5, 4), null);
+            VPN_HelperDB vpn = new VPN_HelperDB();
 
-            Assert.True(new VPN_HelperDB().getDataForHOandUpdate());
+            Assert.True(vpn.getDataForHOandUpdate());
+            Assert.Equal("bill", vpn.getUpdateDSDataForHoByID("HO7").Tables["Form"].Rows[0]["Remark"]);
+            Assert.Empty(vpn.getUpdateDSDataForHoByID("HO9").Tables);
 
             Assert.StartsWith("SELECT Top 1 * from DataForHo", Log[0].CommandText);
             Assert.Contains("isSync=0 order by SeqNo, CDT", Log[0].CommandText);
@@ -70,6 +82,23 @@ namespace DataAccess.Tests
             var details = Sent("INSERT INTO [DataForBRDet]").Select(c => new LoggedInsert(c)).ToList();
             Assert.Equal(new object[] { "L2", "L3" }, details.Select(d => d["DistLocId"]));
             Assert.Equal("BR1_2", details[1]["DataForBrDetId"]);
+        }
+
+        [Fact]
+        public void ARecordsPendingDataIsSavedForTheBranchesThroughTheHeadOfficeAndMarkedSent()
+        {
+            Load("DataForHO", "DataForHOId,FactTable,FactTableId,ByteData", "HO7", "Form", "Sales.Bill", FormData("Sales.Bill", "bill"));
+            VPN_HelperDB vpn = new VPN_HelperDB();
+
+            Assert.True(vpn.getDistDSByFactIdAndSendForBr("Form", "Sales.Bill"));
+
+            Assert.Contains("where FactTableId='Sales.Bill' and IsSync=0 and FactTable='Form'", Log[0].CommandText);
+            Assert.Equal("bill", Inserted("Form")["Remark"]);
+            Assert.Equal("Update DataForHo Set IsSync=2 where DataForHoId='HO7' and R=0 and T=0 ", Sent("Update DataForHo").Single().CommandText);
+            FormDS form = new FormDS();
+            form.Tables["Form"].Rows.Add("Sales.Return", "return");
+            Assert.Equal("True", vpn.saveToBusiness("BusinessRules.VPN_Helper", "updateDataForBR", new object[] { form }));
+            Assert.Equal(2, Sent("INSERT INTO [Form]").Count);
         }
 
         [Fact]

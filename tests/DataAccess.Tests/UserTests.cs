@@ -82,13 +82,27 @@ namespace DataAccess.Tests
             LoadIds("LG1");
             UserMenuItemDS ds = new UserMenuItemDS();
             ds.Tables["AppUser"].Rows.Add("U7", "ravi");
+            ds.Tables["UserM"].Rows.Add("UM1", "U7", "M4");
 
             Assert.True(new UserMenuItemDB().post(ds, EntryEnum.Add));
 
             Assert.Equal("TN5", Inserted("AppUser")["TNO"]);
+            Assert.Equal(new object[] { "U7", "M4" }, new[] { Inserted("UserM")["AppUserID"], Inserted("UserM")["MenuItemId"] });
             Assert.Equal("ravi", Inserted("LogMast")["LogDesc"]);
             Assert.Equal("U7", Inserted("LogMast")["FactTableId"]);
             Assert.Equal("U7", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
+        }
+
+        [Fact]
+        public void AUsersMenuItemsAreFetchedById()
+        {
+            Load("UserM", "UserMID,AppUserID,MenuItemId", "UM1", "U7", "M4", "UM2", "U7", "M5");
+            UserMenuItemDS ds = new UserMenuItemDS();
+
+            new UserMenuItemDB().fillByID(ds, "U7");
+
+            Assert.Equal(new object[] { "M4", "M5" }, ds.Tables["UserM"].Rows.Cast<DataRow>().Select(r => r["MenuItemId"]));
+            Assert.Equal("U7", Param(Sent("FROM [UserM]").Single(), "@id"));
         }
 
         [Fact]

@@ -3,7 +3,7 @@ using System.Data;
 namespace Common
 {
     /// <summary>
-    /// A user whose menu items are saved, and its log.
+    /// A user, its menu items and its log.
     /// </summary>
     public class UserMenuItemDS : DataSet
     {
@@ -11,6 +11,8 @@ namespace Common
         {
             DataSetName = "UserMenuItemDS";
             DataSetSchema.addTable(this, "AppUser", "AppUserID", "AppUserName");
+            DataSetSchema.addTable(this, "UserM", "UserMID", "AppUserID", "MenuItemId", "RolemastID", "Type:int", "MISelect:int",
+                "MIDelete:int", "MIInsert:int", "MIModify:int", "MIPrint:int", "MIViewAdv:int");
             DataSetSchema.addLogMast(this);
         }
     }
