@@ -197,10 +197,10 @@ namespace DataAccess
             }
             string strAcmastId = ds.Tables["Acmast"].Rows[0]["AcMastId"].ToString();
 
-            string sqlCommandAc = " SELECT AcList.AcParentId,AcList.AcMastId FROM Aclist " + Settings.dbNoLockString + "  WHERE  AcList.AcParentId = '" + sqlLiteral(strAcmastId) + "'";
+            string sqlCommandAc = " SELECT AcList.AcParentId,AcList.AcMastId,AcList.Slno FROM Aclist " + Settings.dbNoLockString + "  WHERE  AcList.AcParentId = '" + sqlLiteral(strAcmastId) + "'";
             string strAcmastId2;
             string sqlCommand;
-            int intSlNo = 1;
+            int intSlNo;
             DataTable acListTable = aclistDS.Tables["AcList"];
             dsAcList = dataBase.ExecuteDataset(tran, CommandType.Text, sqlCommandAc);
             for (int i = 0; i < dsAcList.Tables[0].Rows.Count; i++)
@@ -218,6 +218,7 @@ namespace DataAccess
             {
                 strAcmastId = ds.Tables["Acmast"].Rows[0]["AcParentId"].ToString();
                 strAcmastId2 = dsAcList.Tables[0].Rows[i]["AcmastId"].ToString();
+                intSlNo = Convert.ToInt32(dsAcList.Tables[0].Rows[i]["Slno"]);
                 while (strAcmastId != string.Empty)
                 {
                     intSlNo = intSlNo + 1;

@@ -26,7 +26,7 @@ namespace DataAccess
 		}
         public bool post(AllmastDS ds, Common.EntryEnum entry,string strConn)
         {
-            DataBase db = new DataBase();
+            DataBase db = string.IsNullOrEmpty(strConn) ? new DataBase() : new DataBase(DataBase.getDefaultProviderName(), strConn);
             IDbTransaction transaction=null;
             using (IDbConnection con = db.GetConnection())
             {

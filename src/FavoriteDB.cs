@@ -47,6 +47,10 @@ namespace DataAccess
 		{
 			try
 			{
+				if(entry==EntryEnum.Add)
+				{
+					replanceTranNo(favoriteDS);
+				}
 				DataBase dataBase=new DataBase();
 				dataBase.prepareDsForUpdation(favoriteDS,"Favorite",entry);		
 				using(IDbConnection conn=dataBase.GetConnection())

@@ -405,7 +405,7 @@ namespace DataAccess
   {
    DataSet ds;
    DataBase objBase = new DataBase();
-   string sql = "Select * from Ywise  where 1=1 ";
+   string sql = "Select * from Ywise  where 1=2 ";
    using (IDbConnection conn = objBase.GetConnection())
    {
     ds = objBase.ExecuteDataset(conn, CommandType.Text, sql);

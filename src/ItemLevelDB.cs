@@ -37,6 +37,10 @@ namespace DataAccess
 		{
 			try
 			{
+				if (entry == EntryEnum.Add)
+				{
+					replanceTranNo(ds);
+				}
 				DataBase dataBase = new DataBase();
 				dataBase.prepareDsForUpdation(ds, "ItemLevelMast", entry);
 

@@ -16,8 +16,12 @@ namespace DataAccess {
 		}
 
 		public bool post ( Common.LocDS ds, Common.EntryEnum entry ) {
+			if ( entry == EntryEnum.Add ) {
+				replanceTranNo ( ds );
+			}
 			DataSet dataForHoDS = new DataSet ();
 			DataBase dBase = new DataBase ();
+			dBase.prepareDsForUpdation ( ds, "locSec", entry );
 			DataRow drow = ds.Tables[ "locSec" ].Rows[ 0 ];
 			string stdate = Utility.CleanDate ( drow[ "yearStartDt" ].ToString () );
 			string enddate = Utility.CleanDate ( drow[ "YearEndDt" ].ToString () );
@@ -34,7 +38,6 @@ namespace DataAccess {
 			strFin += e.Substring ( eLen - 2, 2 );
 			string strFinSql = "INSERT INTO FinPeriod (FinPeriodId,YearStartDt,YearEndDt,LocId,EDt,phid) VALUES ('" + strFin + "','" + stdate + "','" + enddate + "','" + Common.Settings.locationInfo.locationID + "','" + strEDt + "','" + Common.Settings.locationInfo.locationID + "')";
 
-			dBase.prepareDsForUpdation ( ds, "locSec", entry );
 			DataSet dsTemp;
 			IDbTransaction tran = null;
 			try {
@@ -316,7 +319,7 @@ namespace DataAccess {
 			using (IDbConnection connection = db.GetConnection ()) {
 				iscore = db.ExecuteScalar ( connection, CommandType.Text, strSql );
 			}
-			return int.Parse ( iscore.ToString () );
+			return iscore == null ? 0 : int.Parse ( iscore.ToString () );
 		}
 
 		public DataSet getLocationAndSections () {

@@ -186,13 +186,13 @@ namespace DataAccess
         public DataSet getLastNo(string noMastId, string table, string condi)
         {
             DataBase dataBase = new DataBase();
-            string strCondi = " nomastid = " + noMastId + " and r=0  and t = 0 ";
+            string strCondi = " nomastid = '" + sqlValue(noMastId) + "' and r=0  and t = 0 ";
             if (condi != string.Empty)
             {
                 strCondi = strCondi + " and  " + condi;
             }
             DataSet ds;
-            string strSql = "SELECT top 1 pfix,vcno,sfix  from " + table + "  " + Settings.dbNoLockString + "  where " + condi + "' order by edt desc";
+            string strSql = "SELECT top 1 pfix,vcno,sfix  from " + table + "  " + Settings.dbNoLockString + "  where " + strCondi + " order by edt desc";
             using (IDbConnection con = dataBase.GetConnection())
             {
                 ds = dataBase.ExecuteDataset(con, CommandType.Text, strSql);
@@ -958,7 +958,7 @@ namespace DataAccess
             }
             if (lastNo != null && lastNo != DBNull.Value)
             {
-                return "000000000" + (int.Parse(lastNo.ToString()) + 1).ToString();
+                return (int.Parse(lastNo.ToString()) + 1).ToString().PadLeft(9, '0');
             }
             return "000000001";
         }

@@ -289,7 +289,7 @@ namespace DataAccess
                                " WHERE (PLCodeMast.R = 0) AND (PLCodeMast.T = 0) " +
                                " AND PLCodeMast.type = 2  AND PLCodeMast.PLEntityId='#SALUTE' AND "
                                + strCondi
-                               + "Order by PLCodeMast.PLCodeName";
+                               + " Order by PLCodeMast.PLCodeName";
             using (IDbConnection cnn = dataBase.GetConnection())
             {
                 return dataBase.ExecuteDataset(cnn, CommandType.Text, sqlString);

@@ -164,11 +164,12 @@ namespace DataAccess
                             " AddressAll.salute,AddressAll.OrgSaluteId,AddressAll.OrgSaluteName, AddressAll.OrgSaluteNameK, AddressAllK.saluteK, AddressAllK.NameK, AddressAllK.PnameK, AddressAllK.DoorNoK, AddressAllK.Add1K, AddressAllK.Add2K," +
                             "AddressAllK.Add3K, AddressAllK.PostK  into #FULLADDRESS " +
                             "FROM AcSub  " + Common.Settings.dbNoLockString + "  INNER JOIN Account  " + Common.Settings.dbNoLockString + "  ON AcSub.AcParentId = Account.AcMastId LEFT OUTER JOIN  PartyAll  " + Common.Settings.dbNoLockString + "  ON AcSub.PartyMastId = PartyAll.PartyMastId ";
+            strSQL += " INNER JOIN AddressAll  " + Common.Settings.dbNoLockString + "  ON PartyAll.PartyMastId = AddressAll.PartyMastId ";
             if (addCatergory == "#CA")
             {
                 strSQL += " AND PartyAll.ComAddressId = AddressAll.AddcategoryId ";
             }
-            strSQL += " INNER JOIN AddressAll  " + Common.Settings.dbNoLockString + "  ON PartyAll.PartyMastId = AddressAll.PartyMastId LEFT OUTER JOIN AddressAllK  " + Common.Settings.dbNoLockString + "  ON AddressAll.AddressId = AddressAllK.AddressID " +
+            strSQL += " LEFT OUTER JOIN AddressAllK  " + Common.Settings.dbNoLockString + "  ON AddressAll.AddressId = AddressAllK.AddressID " +
                 " WHERE " + condstring +
                 " SELECT #FULLADDRESS.*,ISNULL(bal.bal,0) AS BAL " +
                 " from #FULLADDRESS  " +

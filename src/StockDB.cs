@@ -167,7 +167,7 @@ namespace DataAccess
                              + @" sum(TPurchQty-TSalesQty)*0.001 as BalTQty  "
                              + @" from ItAll " + Common.Settings.dbNoLockString + "  LEFT JOIN BILLSUM " + Common.Settings.dbNoLockString + " ON ITALL.ITMASTID = BILLSUM.ITMASTID  "
                              + @"where " + strCondi + @" AND ItAll.R=0 and ItAll.T=0 and ItAll.type=2 AND BillSum.t=0 and billsum.dt<= '" + dtAsOn + @"' "
-                             + @"GROUP BY billsum.locid ,ItAll.ITMASTID  "
+                             + @"GROUP BY billsum.locid ,ItAll.ITMASTID,ItAll.StockCount  "
                              + @"HAVING (ItAll.StockCount <> 'T' AND sum( PurchQty- SalesQty) <> 0) OR (ItAll.StockCount = 'T' AND  sum(TPurchQty-TSalesQty)* 0.001 <> 0)) AS Billsum "
                              + @" on itall.itmastid = billsum.itmastid "
                              + @"ORDER BY " + strOrderBy;
@@ -800,7 +800,7 @@ namespace DataAccess
                              + @" SUM(BalQty) as BalQty , SUM(BalMqty)  as BalMQty , SUM(BalTqty)*0.001 as BalTQty  "
                              + @" FROM ITALL " + Common.Settings.dbNoLockString + " LEFT JOIN ItRefSum " + Common.Settings.dbNoLockString + "  ON ITALL.ITMASTID = ItRefSum.ITMASTID   "
                              + @"where " + strCondi + @" AND ItAll.R=0 and ItAll.T=0 and ItAll.type=2 AND ItRefSum.t=0 and  ItRefSum.dt<= '" + dtAsOn + @"' "
-                             + @"GROUP BY   ItRefSum.itmastid,ItRefSum.LOCID  HAVING sum( balqty) <> 0 OR (ItAll.StockCount = 'T' AND  sum(baltqty)*0.001 <> 0)) AS SUMQTY "
+                             + @"GROUP BY   ItRefSum.itmastid,ItRefSum.LOCID,ItAll.StockCount  HAVING sum( balqty) <> 0 OR (ItAll.StockCount = 'T' AND  sum(baltqty)*0.001 <> 0)) AS SUMQTY "
                              + @" LEFT JOIN ITALL " + Common.Settings.dbNoLockString + " ON ITALL.ITMASTID = SUMQTY.ITMASTID "
                              + @" left join  Tranloc  " + Common.Settings.dbNoLockString + " on SUMQTY.locid = tranLoc.tranlocid "
                              + @"ORDER BY " + strOrderBy;

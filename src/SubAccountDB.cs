@@ -18,6 +18,11 @@ namespace DataAccess
             IDbTransaction trans = null;
             try
             {
+                if (entry == EntryEnum.Add)
+                {
+                    replanceTranNo(subAccountDS);
+                }
+
                 db.prepareDsForUpdation(subAccountDS, "Acmast", entry);
 
                 using (IDbConnection con = db.GetConnection())
@@ -155,7 +160,7 @@ namespace DataAccess
         {
             DataBase db = new DataBase();
             string selectCommand = "SELECT AcSub.AcMastId,AcSub.Account,AcSub.Name  FROM AcSub  "
-                + Settings.dbNoLockString + " where AcSub.Type=3 and AcSub.AcParentId ='" + acParentID + "'";
+                + Settings.dbNoLockString + " where AcSub.Type=3 and AcSub.AcParentId ='" + acParentID + "' and AcSub.T=" + T;
             using (IDbConnection con = db.GetConnection())
             {
                 return db.ExecuteDataset(con, CommandType.Text, selectCommand);

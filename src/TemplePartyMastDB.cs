@@ -51,7 +51,7 @@ namespace DataAccess
         {
             DataBase db = new DataBase();
             DataSet tDs;
-            string strCmd = "SELECT PartyMastTempleId,PartyNo,Name FROM dbo.PartyMastTemple WHERE R = 0";
+            string strCmd = "SELECT PartyMastTempleId,PartyNo,Name FROM dbo.PartyMastTemple WHERE R = 0 AND " + condi;
             using (System.Data.IDbConnection dbCon = db.GetConnection())
             {
                 tDs = db.ExecuteDataset(dbCon, CommandType.Text, strCmd);

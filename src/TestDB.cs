@@ -47,10 +47,12 @@ namespace DataAccess
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://localhost:57669/api/Values/GetDBConnectionByCustId/1");
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+            response.Close();
 
             Stream dataStream = WebRequest.Create("http://localhost:57669/api/Values/GetDBConnectionByCustId/1").GetResponse().GetResponseStream();
             StreamReader reader = new StreamReader(dataStream);
             string dbstr = reader.ReadToEnd();
+            reader.Close();
             
             WebClient webClient = new WebClient();
             // used to fetch data from given URL as byte stream

@@ -49,7 +49,7 @@ namespace DataAccess
             DataBase dataBase = new DataBase();
             if (!ds.Tables[0].Columns.Contains(columnName))
             {
-                ds.Tables[0].Columns.Add(columnName, typeof(Int32));
+                ds.Tables[0].Columns.Add(columnName, typeof(Double));
             }
             using (IDbConnection cnn = dataBase.GetConnection())
             {
@@ -63,7 +63,7 @@ namespace DataAccess
                     dataBase.ExecuteNonQuery(cnn, cmd);
                     object obj;
                     obj = dataBase.getParameterValue(cmd, "@Cost");
-                    dr[columnName] = (obj == null) ? 0 : obj;
+                    dr[columnName] = (obj == null || obj == DBNull.Value) ? 0 : obj;
                 }
             }
 

@@ -64,7 +64,7 @@ namespace DataAccess.Tests
         {
             LoadIds("N1");
             Load("AccountGrp", "AcParentId,RefAcmastId,AcSuperId,AcActId,BalSheet,DrCr", null, "R1", "S1", "ACT", 1, 0);
-            Load("Aclist", "AcParentId,AcMastId", "G1", "A7");
+            Load("Aclist", "AcParentId,AcMastId,Slno", "G1", "A7", 2, "G1", "A8", 1);
             AccountGroupDS ds = new AccountGroupDS();
             Row(ds.Tables["Acmast"], "AcMastId", "G1", "Account", "Deposits", "RefAcMastId", "R1", "AcSuperId", "S1", "AcActId", "ACT",
                 "BalSheet", 1, "DrCr", 0, "LocId", "L1");
@@ -74,11 +74,12 @@ namespace DataAccess.Tests
 
             Assert.True(new AccountGroupDB().post(ds, EntryEnum.Edit));
 
-            LoggedInsert link = Inserted("AcList");
-            Assert.Equal("N1", link["AcListId"]);
-            Assert.Equal("G2", link["AcParentId"]);
-            Assert.Equal("A7", link["AcMastId"]);
-            Assert.Equal(2, link["Slno"]);
+            var links = Sent("INSERT INTO [AcList]").Select(c => new LoggedInsert(c)).ToList();
+            Assert.Equal("N1", links[0]["AcListId"]);
+            Assert.Equal("G2", links[0]["AcParentId"]);
+            Assert.Equal(new object[] { "A7", "A8" }, links.Select(l => l["AcMastId"]));
+            Assert.Equal(new object[] { 3, 2 }, links.Select(l => l["Slno"]));
+            Assert.Single(Sent("SELECT AcList.AcParentId,AcList.AcMastId,AcList.Slno FROM Aclist"));
             Assert.Equal("G1", Param(Sent("UPDATE [Acmast]").Single(), "@key"));
             Assert.Contains("AcParentId ='G1' AND AcActId = 'ACT'", Sql("SELECT AcMastId FROM Acmast"));
         }
@@ -94,11 +95,25 @@ namespace DataAccess.Tests
             LoggedInsert account = Inserted("Acmast");
             Assert.Equal("0012", account["Account"]);
             Assert.Equal("L1", account["LocId"]);
+            Assert.Equal("TN5", account["TNO"]);
             LoggedInsert extra = Inserted("AcExtra");
             Assert.Equal("S1", extra["AcMastId"]);
             Assert.Equal("S1", extra["AcSubBaseId"]);
             Assert.Equal("0012", Inserted("LogMast")["LogDesc"]);
             Assert.Equal("S1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
+        }
+
+        [Fact]
+        public void SubAccountsOfAParentAreTheLiveOrTheGivenT()
+        {
+            Load("AcSub", "AcMastId,Account", "S1", "0012");
+            SubAccountDB db = new SubAccountDB();
+
+            Assert.Equal("0012", db.getByAcParentID("H1").Tables[0].Rows[0]["Account"]);
+            db.getByAcParentID("H1", 1);
+
+            Assert.EndsWith("where AcSub.Type=3 and AcSub.AcParentId ='H1' and AcSub.T=0", Log[0].CommandText);
+            Assert.EndsWith("and AcSub.T=1", Log[1].CommandText);
         }
 
         [Fact]

@@ -176,6 +176,26 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void TheDayBookOfAllLocationsReadsTheViewThatIsNotCore()
+        {
+            Load("UserConfig", "NumValue", 2m);
+
+            new AccountDB().getDayBook("2026-05-01", "2026-05-31", "#ALL", "#ALL", null, "U7");
+
+            Assert.Contains("LocSecID ='#ALL'", Log[1].CommandText);
+            Assert.Contains("FROM DayBookView ", Log.Last().CommandText);
+        }
+
+        [Fact]
+        public void TheVoucherWiseDailyListNamesTheSubAccountWhereTheBillHasNoAddress()
+        {
+            Load("Billmast", "BillMastId,PARTICULARS", "B1", "CA-Ravi");
+
+            Assert.Equal("CA-Ravi", new AccountDB().getVchWiseDailyTransaction("2026-05-01", "2026-05-31", "L1", "#ALL", "1=1", null).Tables[0].Rows[0]["PARTICULARS"]);
+            Assert.Contains("CASE WHEN BILLADD.NAME IS NULL THEN ISNULL(ACSUB.NAME,'') ELSE BILLADD.NAME END AS PARTICULARS", Log.Single().CommandText);
+        }
+
+        [Fact]
         public void TheMultiColumnDayBookFiltersBySectionAloneForAllLocations()
         {
             Load("Billmast", "Dt,CDR", "2026-05-02", 3m);

@@ -34,6 +34,17 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void TheEmptyYearWiseDataSetAsksForNoRowsAndIsKeyedById()
+        {
+            Load("Ywise", "YwiseId,Cr", "Y1", 900m);
+
+            DataSet ds = new FinalAcDB().getYwiseEmptyDS();
+
+            Assert.Equal("Select * from Ywise  where 1=2 ", Log.Single().CommandText);
+            Assert.Equal("YwiseId", ds.Tables["ywise"].PrimaryKey.Single().ColumnName);
+        }
+
+        [Fact]
         public void ProfitAtYearStartIsLastYearsCarriedProfitUnlessTheBooksBeginThatYear()
         {
             Load("ywise", "Profit", 150m);

@@ -133,6 +133,7 @@ namespace DataAccess.Tests
             LoggedInsert mast = Inserted("ItemLevelMast");
             Assert.Equal("REF1", mast["RefNo"]);
             Assert.Equal("L1", mast["LocId"]);
+            Assert.Equal("TN5", mast["TNO"]);
             Assert.Equal(5m, Inserted("ItemLevelDet")["MinQty"]);
             AssertLoggedAndSentToHo("ItemLevelMast", "IL1", "IL1");
         }
@@ -175,6 +176,33 @@ namespace DataAccess.Tests
             Assert.Contains("where ItAll.ItGrpName='G1' AND ItAll.R=0", sql);
             Assert.Contains("billsum.dt<= '2026-05-31'", sql);
             Assert.EndsWith("ORDER BY ItAll.ItName", sql);
+        }
+
+        [Fact]
+        public void LocationWiseStockGroupsByTheStockCountItsHavingTests()
+        {
+            StockDB stock = new StockDB();
+            stock.GetAccountedQtyLocWise("ItAll.ItGrpName='G1'", "ItAll.ItName", "2026-05-31");
+            stock.GetPhisicalStockLocWise("ItAll.ItGrpName='G1'", "ItAll.ItName", "", "ItAll.ItName", "2026-05-31");
+
+            Assert.Contains("GROUP BY billsum.locid ,ItAll.ITMASTID,ItAll.StockCount  HAVING (ItAll.StockCount <> 'T'", Log[0].CommandText);
+            Assert.Contains("GROUP BY   ItRefSum.itmastid,ItRefSum.LOCID,ItAll.StockCount  HAVING", Log[1].CommandText);
+        }
+
+        [Fact]
+        public void EachBillsCostIsFilledAsADoubleAndNoCostAsZero()
+        {
+            DataSet ds = new DataSet();
+            ds.Tables.Add().Columns.Add("BillMastId");
+            ds.Tables[0].Rows.Add("B1");
+            Load("CostBySalesBillid", "Cost", 125.75);
+            new TradeRepDB().fillCostValue(ds, "CostValue");
+            Assert.Equal(125.75, ds.Tables[0].Rows[0]["CostValue"]);
+
+            Load("CostBySalesBillid", "Cost", DBNull.Value);
+            new TradeRepDB().fillCostValue(ds, "CostValue");
+            Assert.Equal(0.0, ds.Tables[0].Rows[0]["CostValue"]);
+            Assert.Equal("B1", Param(Log[1], "@BillMastId"));
         }
 
         [Fact]

@@ -36,6 +36,16 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void AllmastSaveWithAConnectionStringWritesIntoThatDatabase()
+        {
+            LoadIds("N1");
+            Assert.True(new AllmastDB().post(NewAllmast(), EntryEnum.Add, "Data Source=localhost;Initial Catalog=Branch2"));
+
+            Assert.Equal("Branch2", Sent("INSERT INTO [AllMast]").Single().Database);
+            Assert.Equal("Branch2", Sent("INSERT INTO DataForHo").Single().Database);
+        }
+
+        [Fact]
         public void AllmastNameTakenInTheEntityIsRefused()
         {
             Load("Allmast", "AllMastId", "A9");
@@ -120,6 +130,16 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void APartysCommunicationAddressIsJoinedOnItsCategory()
+        {
+            Load("AcSub", "PartyMastId,Name", "P1", "Ravi");
+
+            Assert.Equal("Ravi", new PartyDB().getCommunicationAddress("AcSub.AcMastId='S1'").Tables[0].Rows[0]["Name"]);
+            Assert.Contains("ON PartyAll.PartyMastId = AddressAll.PartyMastId  AND PartyAll.ComAddressId = AddressAll.AddcategoryId  LEFT OUTER JOIN AddressAllK",
+                Log.Single().CommandText);
+        }
+
+        [Fact]
         public void PartyMemberNumbersComeFromTheMembershipHead()
         {
             Load("Account", "Pfix", "SH");
@@ -145,6 +165,15 @@ namespace DataAccess.Tests
             Assert.Equal("TN5", party["TranNo"]);
             Assert.Equal("Ravi", party["Name"]);
             AssertLoggedAndSentToHo("PartyMastTemple", "T1", DBNull.Value);
+        }
+
+        [Fact]
+        public void TemplePartiesAreListedByTheCondition()
+        {
+            Load("PartyMastTemple", "PartyMastTempleId,Name", "T1", "Ravi");
+
+            Assert.Equal("Ravi", new TemplePartyMastDB().partyListByCondi("PartyNo='7'").Tables[0].Rows[0]["Name"]);
+            Assert.EndsWith("WHERE R = 0 AND PartyNo='7'", Log.Single().CommandText);
         }
 
         [Fact]
@@ -258,8 +287,13 @@ namespace DataAccess.Tests
         {
             LocDS ds = new LocDS();
             Row(ds.Tables["locSec"], "locSecId", "B2", "Name", "Town", "YearStartDt", new DateTime(2026, 4, 1),
-                "YearEndDt", new DateTime(2027, 3, 31), "EDt", new DateTime(2026, 5, 2, 10, 0, 0));
+                "YearEndDt", new DateTime(2027, 3, 31));
             return ds;
+        }
+
+        private static string SavedEDt()
+        {
+            return ((DateTime)Inserted("locSec")["EDt"]).ToString("yyyy-MM-dd HH:mm:ss");
         }
 
         [Fact]
@@ -269,9 +303,10 @@ namespace DataAccess.Tests
             Assert.True(new LocDB().post(NewLocation(), EntryEnum.Add));
 
             Assert.Equal("Town", Inserted("locSec")["Name"]);
+            Assert.Equal("TN5", Inserted("locSec")["TNO"]);
             AssertLoggedAndSentToHo("locSec", "B2", "B2");
             Assert.Contains("YearStartDt ='2026-04-01' AND YearEndDt ='2027-03-31'", Sent("SELECT FinPeriodId")[0].CommandText);
-            Assert.Contains("VALUES ('#F2627','2026-04-01','2027-03-31','L1','2026-05-02 10:00:00','L1')",
+            Assert.Contains("VALUES ('#F2627','2026-04-01','2027-03-31','L1','" + SavedEDt() + "','L1')",
                 Sent("INSERT INTO FinPeriod").Single().CommandText);
         }
 
@@ -284,7 +319,7 @@ namespace DataAccess.Tests
             new LocDB().post(NewLocation(), EntryEnum.Add);
 
             Assert.Empty(Sent("INSERT INTO FinPeriod"));
-            Assert.Contains("EDt='2026-05-02 10:00:00'", Sent("from FinPeriod WHERE T = 0")[0].CommandText);
+            Assert.Contains("EDt='" + SavedEDt() + "'", Sent("from FinPeriod WHERE T = 0")[0].CommandText);
             Assert.Equal("#F2627", Param(Sent("INSERT INTO DataForHo").Last(), "@FactTableId"));
         }
 
@@ -352,6 +387,8 @@ namespace DataAccess.Tests
             Assert.Equal(new object[] { 1, 2 }, sexes.Rows.Cast<DataRow>().Select(r => r["IntCode"]));
             Assert.Equal("Cash", pays.Rows[0]["PLCodeName"]);
             Assert.Contains("PLCodeMast.type = 2", Log.Single().CommandText);
+            db.getSaluteByPLGrpCode("StrCode IS NOT NULL");
+            Assert.EndsWith("AND StrCode IS NOT NULL Order by PLCodeMast.PLCodeName", Log.Last().CommandText);
         }
 
         [Fact]

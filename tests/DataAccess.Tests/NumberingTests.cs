@@ -208,5 +208,17 @@ namespace DataAccess.Tests
             row["VoucherId"] = "V9";
             Assert.True(valid());
         }
+
+        [Fact]
+        public void TheLastNumberIsTheNumberingsLatestAndTheNextIsNineDigits()
+        {
+            Load("Billmast", "pfix,vcno,sfix", "B", 41, "");
+            Load("notran", "LastNo", 41);
+            NomastDB nomast = new NomastDB();
+
+            Assert.Equal(41, nomast.getLastNo("NM1", "Billmast", "LocId='L1'").Tables[0].Rows[0]["vcno"]);
+            Assert.Contains("where  nomastid = 'NM1' and r=0  and t = 0  and  LocId='L1' order by edt desc", Log[0].CommandText);
+            Assert.Equal("000000042", nomast.getLastNoByNoMastID("NM1"));
+        }
     }
 }

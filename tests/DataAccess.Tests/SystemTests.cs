@@ -1,6 +1,12 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Common;
 using SqlServerStandIn;
 using Xunit;
@@ -318,6 +324,50 @@ namespace DataAccess.Tests
             Assert.Equal("C9", Param(Log[0], "@AisCustId"));
             Assert.Equal("Branch Two", test.getCompDetails(conStr).Tables[0].Rows[0]["Name"]);
             Assert.Equal("Branch2", Log[1].Database);
+        }
+
+        [Fact]
+        public void TheConnectionServiceIsAskedThreeTimesOverTheTwoConnectionsAllowed()
+        {
+            TcpListener service = new TcpListener(IPAddress.Loopback, 57669);
+            service.Start();
+            int asked = 0;
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    TcpClient client = service.AcceptTcpClient();
+                    Task.Run(() =>
+                    {
+                        try
+                        {
+                            NetworkStream stream = client.GetStream();
+                            StreamReader request = new StreamReader(stream);
+                            for (string line = request.ReadLine(); line != null; line = request.ReadLine())
+                            {
+                                if (line.Length == 0)
+                                {
+                                    Interlocked.Increment(ref asked);
+                                    byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 14\r\n\r\nData Source=hq");
+                                    stream.Write(answer, 0, answer.Length);
+                                }
+                            }
+                        }
+                        catch (IOException)
+                        {
+                        }
+                    });
+                }
+            });
+            try
+            {
+                Assert.True(Task.Run(() => new TestDB().getDBFromWcf()).Wait(20000), "the third request waits for a connection");
+                Assert.Equal(3, asked);
+            }
+            finally
+            {
+                service.Stop();
+            }
         }
     }
 }

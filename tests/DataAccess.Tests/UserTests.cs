@@ -113,6 +113,7 @@ namespace DataAccess.Tests
             DataTable favorite = ds.Tables.Add("Favorite");
             favorite.Columns.Add("FavoriteId");
             favorite.Columns.Add("MenuItemId");
+            favorite.Columns.Add("TNO");
             favorite.Columns.Add("R", typeof(int));
             favorite.Columns.Add("LocId");
             favorite.Columns.Add("EDt", typeof(DateTime));
@@ -122,6 +123,7 @@ namespace DataAccess.Tests
 
             LoggedInsert insert = Inserted("Favorite");
             Assert.Equal("M1", insert["MenuItemId"]);
+            Assert.Equal("TN5", insert["TNO"]);
             Assert.Equal(0, insert["R"]);
             Assert.Equal("L1", insert["LocId"]);
             Assert.IsType<DateTime>(insert["EDt"]);
