@@ -259,9 +259,44 @@ namespace DataAccess
 
         public System.Data.DataSet getLedgerMonth(string fromDate, string toDate, string location,string subLocation,string condiString, string orderString)
         {               
+            DataBase db = new DataBase();
+            string strTotalOpBal = "(SELECT Account.AcMastId, Account.Account, Account.AccountK, Account.Pname, " +
+                                    " ISNULL(" + Settings.dbFuncPfix + "AcOpBal(Account.AcmastId, @fromDate, @yearStartDt, @locId, @secId),0) AS OPBAL " +
+                                    " FROM Account " + Settings.dbNoLockString + " WHERE " + condiString + " ) AS TOTOPBAL ";
+
+            string strTotalDrCr = "(SELECT AcSum.AcMastId, YEAR(AcSum.Dt) AS YR, MONTH(AcSum.Dt) AS MN, ISNULL(SUM(AcSum.DR),0) AS DR, ISNULL(SUM(AcSum.CR),0) AS CR " +
+                                    " FROM AcSum " + Settings.dbNoLockString + " INNER JOIN Account " + Settings.dbNoLockString +
+                                    " ON AcSum.AcMastId = Account.AcMastId " +
+                                    " WHERE " + condiString + " AND AcSum.Dt >= @fromDate AND AcSum.Dt <= @toDate";
+            if (location != "#ALL")
+            {
+                strTotalDrCr += " AND AcSum.LocId = @locId";
+            }
+            if (subLocation != "#ALL")
+            {
+                strTotalDrCr += " AND AcSum.SecId = @secId";
+            }
+            strTotalDrCr += " GROUP BY AcSum.AcMastId, YEAR(AcSum.Dt), MONTH(AcSum.Dt) ) AS TOTDRCR ";
+
+            string strSQL = "SELECT TOTOPBAL.AcMastId, TOTOPBAL.Account, TOTOPBAL.AccountK, TOTOPBAL.OPBAL, " +
+                            " TOTDRCR.YR, TOTDRCR.MN, ISNULL(TOTDRCR.DR,0) AS DR, ISNULL(TOTDRCR.CR,0) AS CR " +
+                            " FROM " + strTotalOpBal +
+                            " LEFT OUTER JOIN " + strTotalDrCr +
+                            " ON TOTOPBAL.AcMastId = TOTDRCR.AcMastId " +
+                            " ORDER BY " + orderString;
+
+            DbCommand cmd = db.getSqlStringCommand(strSQL);
+            db.addInParameter(cmd, "@fromDate", DbType.String, fromDate);
+            db.addInParameter(cmd, "@toDate", DbType.String, toDate);
+            db.addInParameter(cmd, "@yearStartDt", DbType.String, Settings.locationInfo.yearStartDt);
+            db.addInParameter(cmd, "@locId", DbType.String, location);
+            db.addInParameter(cmd, "@secId", DbType.String, subLocation);
 
             System.Data.DataSet ds = new DataSet() ;
-          
+            using (IDbConnection cn = db.GetConnection())
+            {
+                ds = db.ExecuteDataset(cn, cmd);
+            }
             return ds;
 
         }

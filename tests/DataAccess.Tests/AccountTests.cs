@@ -223,6 +223,27 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void TheMonthLedgerSumsEachAccountsMonthsAfterItsOpeningBalance()
+        {
+            Load("Account", "AcMastId,Account,OPBAL,YR,MN,DR,CR", "A1", "Cash", 100m, 2026, 5, 40m, 0m, "A1", "Cash", 100m, 2026, 6, 0m, 15m);
+            AccountDB db = new AccountDB();
+
+            DataSet ds = db.getLedgerMonth("2026-05-01", "2026-06-30", "L1", "S1", "Account.AcParentId='G1'", "TOTOPBAL.Pname,TOTDRCR.YR,TOTDRCR.MN");
+            db.getLedgerMonth("2026-05-01", "2026-06-30", "#ALL", "#ALL", "1=1", "TOTOPBAL.Pname");
+
+            Assert.Equal(new object[] { 5, 6 }, ds.Tables[0].Rows.Cast<DataRow>().Select(r => r["MN"]));
+            string sql = Log[0].CommandText;
+            Assert.Contains("dbo.AcOpBal(Account.AcmastId, @fromDate, @yearStartDt, @locId, @secId)", sql);
+            Assert.Contains("WHERE Account.AcParentId='G1' ) AS TOTOPBAL", sql);
+            Assert.Contains("WHERE Account.AcParentId='G1' AND AcSum.Dt >= @fromDate AND AcSum.Dt <= @toDate AND AcSum.LocId = @locId AND AcSum.SecId = @secId " +
+                "GROUP BY AcSum.AcMastId, YEAR(AcSum.Dt), MONTH(AcSum.Dt) ) AS TOTDRCR", sql);
+            Assert.EndsWith("ORDER BY TOTOPBAL.Pname,TOTDRCR.YR,TOTDRCR.MN", sql);
+            Assert.Equal(new object[] { "2026-05-01", "2026-06-30", "2026-04-01", "L1", "S1" }, Log[0].Parameters.Select(p => p.Value));
+            Assert.DoesNotContain("AcSum.LocId", Log[1].CommandText);
+            Assert.DoesNotContain("AcSum.SecId", Log[1].CommandText);
+        }
+
+        [Fact]
         public void TheLinkedAccountBalanceAddsUpTheBalancesOfItsSubAccounts()
         {
             Load("AcSubSum", "Bal", 100.5m, -20m);
