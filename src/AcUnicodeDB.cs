@@ -65,7 +65,7 @@ namespace DataAccess
         public DataSet getAcUnicodeList()
         {
             DataBase db = new DataBase();
-            string strSql = " Select AcUnicode.AcUnicodeId, AcMast.Account as Name from Acmast " + Settings.dbNoLockString + " right join AcUnicode on AcUnicode.acmastid=AcMast.acmastid and acmast.R=0 and AcUnicode.R=0 ";
+            string strSql = " Select AcUnicode.AcUnicodeId, AcMast.Account as Name from Acmast " + Settings.dbNoLockString + " right join AcUnicode on AcUnicode.acmastid=AcMast.acmastid and acmast.R=0 where AcUnicode.R=0 ";
             using (IDbConnection cnn = db.GetConnection())
             {
                 return db.ExecuteDataset(cnn, CommandType.Text, strSql);
