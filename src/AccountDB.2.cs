@@ -9,6 +9,9 @@ namespace DataAccess
     {
         public DataSet getRanDALLWITHOP(string fromDate, string toDate, DataSet templocIDs,string strYrStartDt)
         {
+            fromDate = escapeSql(fromDate);
+            toDate = escapeSql(toDate);
+            strYrStartDt = escapeSql(strYrStartDt);
             
             DataSet dt = new DataSet();
             DataBase db = new DataBase();
@@ -17,27 +20,27 @@ namespace DataAccess
             {
                 foreach (DataRow dr in templocIDs.Tables[0].Rows)
                 {
-                    strQuery = "SELECT '" + dr["LocSecId"] + "' AS locsecid,'" + dr["name"] + "' AS LocSecName,"
+                    strQuery = "SELECT '" + escapeSql(dr["LocSecId"]) + "' AS locsecid,'" + escapeSql(dr["name"]) + "' AS LocSecName,"
                     + " AccountGrp.Pname As AcParentPname"
                     + ",AccountGrp.Account AS AcparentName, AccountGrp.Accountk AS AcparentNameK"
                     + ",  Account.AcParentId,Account.AcMastId"
                     + " , Account.Account "
                     + ",Account.Accountk "
                     + ",Account.Pname, ISNULL(" + Settings.dbFuncPfix + "AcOpBal(Account.AcmastId,'" + fromDate
-                    + "','" + strYrStartDt + "','" + dr["LocSecID"] + "','#ALL'),0) AS OPBAL "
+                    + "','" + strYrStartDt + "','" + escapeSql(dr["LocSecID"]) + "','#ALL'),0) AS OPBAL "
                     + ", ISNULL(TOTCRDR.CR,0) AS CR,ISNULL(TOTCRDR.DR,0) As DR "
                     + " FROM "
                     + " account " + Settings.dbNoLockString + " INNER JOIN AccountGrp " + Settings.dbNoLockString
                     + " ON Account.AcParentId = AccountGrp.AcMastId "
                     + " LEFT OUTER JOIN  "
                     + " (SELECT AcSum.ACMASTID,SUM(AcSum.CR) AS CR,SUM(AcSum.DR) AS DR  FROM AcSum " + Settings.dbNoLockString
-                    + " WHERE Acsum.locid = '" + dr["LocSecId"] + "' AND AcSum.Dt >='" + fromDate + "'"
+                    + " WHERE Acsum.locid = '" + escapeSql(dr["LocSecId"]) + "' AND AcSum.Dt >='" + fromDate + "'"
                     + " AND AcSum.Dt <='" + toDate + "' GROUP BY Acsum.LocId,acsum.AcmastId  HAVING SUM(AcSum.CR) <>0 "
                     + " OR SUM(AcSum.DR) <>0 "
                     + " ) AS TOTCRDR "
                     + " ON Account.AcMastId = TOTCRDR.AcMastId "
                     + " WHERE Account.AcActId != '#ACACTCASH' AND  (ISNULL(" + Settings.dbFuncPfix + "AcOpBal(Account.AcmastId,'" + fromDate
-                    + "','" + strYrStartDt + "','" + dr["LocSecID"] + "','#ALL'),0) <> 0 "
+                    + "','" + strYrStartDt + "','" + escapeSql(dr["LocSecID"]) + "','#ALL'),0) <> 0 "
                     + " OR ISNULL(TOTCRDR.CR,0)  <>0 OR ISNULL(TOTCRDR.DR,0) <>0) ORDER BY AccountGrp.Pname,Account.Pname";
                     db.FillDataset(dbConn, CommandType.Text, strQuery, dt, "RANDDWITHOP");
                 }
@@ -47,6 +50,11 @@ namespace DataAccess
         public DataSet getMonthWiseRandD(string fromDate, string toDate, string strLocation,string strSubLocation, string acmastID, string condiString,
                 string orderSting)
         {
+            fromDate = escapeSql(fromDate);
+            toDate = escapeSql(toDate);
+            strLocation = escapeSql(strLocation);
+            strSubLocation = escapeSql(strSubLocation);
+            acmastID = escapeSql(acmastID);
             DataBase db = new DataBase();
             string strCondition = "1=1";
             if (strLocation != "#ALL")
@@ -72,6 +80,11 @@ namespace DataAccess
         public DataSet getDayWiseRandD(string fromDate, string toDate, string strLocation, string strSubLocation, string acmastId, string condiString,
             string orderSting)
         {
+            fromDate = escapeSql(fromDate);
+            toDate = escapeSql(toDate);
+            strLocation = escapeSql(strLocation);
+            strSubLocation = escapeSql(strSubLocation);
+            acmastId = escapeSql(acmastId);
             DataBase db = new DataBase();
             string strCondition = "1=1";
             if (strLocation != "#ALL")
@@ -139,7 +152,7 @@ namespace DataAccess
         {
             DataBase db = new DataBase();
             string strQuery = "SELECT  AcMastId,Account,AcParentId, ISNULL(" + Settings.dbFuncPfix + "ACBAL(ACMASTID,'"
-                 + toDate + "','" + strYrStartDt + "','" + strLocation + "','" + strSubLocation + "'),0) AS BAL" 
+                 + escapeSql(toDate) + "','" + escapeSql(strYrStartDt) + "','" + escapeSql(strLocation) + "','" + escapeSql(strSubLocation) + "'),0) AS BAL" 
                  + " FROM AccountGrp " + Settings.dbNoLockString + " WHERE BALSHEET = 1";
             DataSet dt;
             using (IDbConnection dbConn = db.GetConnection())
@@ -158,7 +171,7 @@ namespace DataAccess
         {
             DataBase db = new DataBase();
             string strQuery = "SELECT  AcMastId,Account,AcParentId, ISNULL(" + Settings.dbFuncPfix + "ACBAL(ACMASTID,'"
-                 + toDate + "','" + strYrStartDt + "','" + strLocation + "','" + strSubLocation + "'),0) AS BAL"
+                 + escapeSql(toDate) + "','" + escapeSql(strYrStartDt) + "','" + escapeSql(strLocation) + "','" + escapeSql(strSubLocation) + "'),0) AS BAL"
                  + " FROM Account " + Settings.dbNoLockString + " WHERE BALSHEET = 1";
             DataSet dt;
             using (IDbConnection dbConn = db.GetConnection())
