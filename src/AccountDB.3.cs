@@ -170,6 +170,7 @@ namespace DataAccess
           " OR (BillShrinkType = 1 AND DescAcActId = '#ACACTCASH') " +
           " OR (BillShrinkType = 2) " +
           " OR (BillShrinkType = 3 AND DescAcActId = '#ACACTCASH') " +
+          " OR (BillShrinkType = 4) " +
           "  THEN '' ELSE Narration END AS NARRATION, " +
           "CASE WHEN AcShrinkType<>0 " +
           " OR (BillShrinkType = 1 AND DescAcActId = '#ACACTCASH') " +
@@ -522,6 +523,7 @@ namespace DataAccess
             " OR (BillShrinkType = 1 AND DescAcActId = '#ACACTCASH') " +
             " OR (BillShrinkType = 2) " +
             " OR (BillShrinkType = 3 AND DescAcActId = '#ACACTCASH') " +
+            " OR (BillShrinkType = 4) " +
             "  THEN '' ELSE Narration END ,  " +
             " CASE WHEN AcShrinkType<>0 " +
             " OR (BillShrinkType = 1 AND DescAcActId = '#ACACTCASH') " +
