@@ -416,7 +416,7 @@ namespace DataAccess
                                     " FROM Account " + Settings.dbNoLockString + " WHERE " + condiString;
             if (includecash == false)
             {
-                strTotalOpBal = strTotalOpBal + " AND Account.AcActId != '#ACACTCASH'";
+                strTotalOpBal = strTotalOpBal + " AND ISNULL(Account.AcActId,'') != '#ACACTCASH'";
             }
             strTotalOpBal = strTotalOpBal + " ) as TOTOPBAL ";
 
