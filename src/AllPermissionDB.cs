@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Text.RegularExpressions;
 using Common;
 
 namespace DataAccess
@@ -18,9 +19,7 @@ namespace DataAccess
             }
             else 
             {
-                selectCondi=selectCondi.ToLower().Replace("entityid", "AllMast.EntityId");
-                selectCondi = selectCondi.ToLower().Replace("name", "Entity.Name");
-                selectCondi = selectCondi.ToLower().Replace("softwareidlist", "Entity.SoftwareIdList");
+                selectCondi = mapColumns(selectCondi);
             }
             if (recorSourceFor.ToLower() == "allact")
             {
@@ -37,6 +36,17 @@ namespace DataAccess
             {
                 return db.ExecuteDataset(cn, CommandType.Text, strSql);
             }
+        }
+        private static string mapColumns(string condition)
+        {
+            string[] parts = condition.Split('\'');
+            for (int i = 0; i < parts.Length; i += 2)
+            {
+                parts[i] = Regex.Replace(parts[i], "entityid", "AllMast.EntityId", RegexOptions.IgnoreCase);
+                parts[i] = Regex.Replace(parts[i], "name", "Entity.Name", RegexOptions.IgnoreCase);
+                parts[i] = Regex.Replace(parts[i], "softwareidlist", "Entity.SoftwareIdList", RegexOptions.IgnoreCase);
+            }
+            return string.Join("'", parts);
         }
         private static string escapeQuotes(string value)
         {

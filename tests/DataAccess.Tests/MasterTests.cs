@@ -94,7 +94,7 @@ namespace DataAccess.Tests
             Assert.Equal("Rice", ds.Tables[0].Rows[0]["Name"]);
             string sql = Log.Single().CommandText;
             Assert.Contains("Inner Join Entity", sql);
-            Assert.Contains("where allmast.entityid='e1' And AllMast.T=0", sql);
+            Assert.Contains("where AllMast.EntityId='E1' And AllMast.T=0", sql);
         }
 
         [Fact]
