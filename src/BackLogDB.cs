@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Text.RegularExpressions;
 
 using Common;
 using DataAccess;
@@ -25,8 +26,7 @@ namespace DataAccess
                     string strDBName = cn.Database.ToString() + "_P";
                     strDBName = strDBName + "." + Settings.dbFuncPfix;
 
-                    condiStr = condiStr.ToUpper();
-                    condiStr = condiStr.Replace("BACKLOG", strDBName + "BACKLOG");
+                    condiStr = Regex.Replace(condiStr, @"\bBACKLOG\.", strDBName + "BackLog.", RegexOptions.IgnoreCase);
 
                     string strSql = "SELECT " + strDBName + "BackLog.BackLogId," + strDBName + "BackLog.FactId," + strDBName + "BackLog.mid," + strDBName + "BackLog.uid," +
                                     strDBName + "BackLog.LogDesc," + strDBName + "BackLog.CDt," + strDBName + "BackLog.LocId," + strDBName + "BackLog.xmlDs,"

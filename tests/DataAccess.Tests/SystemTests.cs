@@ -99,7 +99,7 @@ namespace DataAccess.Tests
             Assert.Equal("BL1", ds.Tables[0].Rows[0]["BackLogId"]);
             string sent = Log.Single().CommandText;
             Assert.Contains("FROM BackOffice_P.dbo. BackLog ", sent);
-            Assert.Contains("WHERE   BackOffice_P.dbo.BACKLOG.LOCID='L1' AND  (BackOffice_P.dbo.BackLog.R = 0)", sent);
+            Assert.Contains("WHERE   BackOffice_P.dbo.BackLog.LocId='l1' AND  (BackOffice_P.dbo.BackLog.R = 0)", sent);
         }
 
         [Fact]
