@@ -672,7 +672,8 @@ namespace DataAccess
             DataBase db = new DataBase();
             using (IDbConnection cn = db.GetConnection())
             {
-                lap = (int)db.ExecuteScalar(cn, CommandType.Text, strSql);
+                object rtnValue = db.ExecuteScalar(cn, CommandType.Text, strSql);
+                lap = (rtnValue == null || rtnValue == DBNull.Value) ? 0 : (int)rtnValue;
             }
            
             if (lap == 1)
@@ -757,7 +758,7 @@ namespace DataAccess
                 rtnValue = db.ExecuteScalar(cn, CommandType.Text, strSql);
             }
 
-            return int.Parse(rtnValue.ToString());
+            return rtnValue == null ? 0 : int.Parse(rtnValue.ToString());
             
         }
     }
