@@ -255,7 +255,7 @@ namespace DataAccess
             {
                 o = dbLocal.ExecuteScalar(connection, CommandType.Text, sql);
             }
-            if (o != null)
+            if (o != null && o != DBNull.Value)
             {
                 return double.Parse(o.ToString());
             }
@@ -459,6 +459,8 @@ namespace DataAccess
                         sql = "SELECT AcActID,AcSuperID FROM AcMast  " + Settings.dbNoLockString + "  WHERE AcMastID='" + escapeSql(acMastID) + "' AND R=0 AND T=0";
                         DataSet dsSuperID = dbLocal.ExecuteDataset(connection, CommandType.Text, sql);
 
+                        if (dsSuperID.Tables[0].Rows.Count > 0)
+                        {
                         sql = "SELECT ValueType,NumValue,DtValue,CharValue,CharSubValue  FROM UserConfig  " + Settings.dbNoLockString + "  " +
                         "WHERE ConfigMastID='" + escapeSql(configMastID) + "' AND AcActID='" + dsSuperID.Tables[0].Rows[0]["AcActID"] + "' AND AppUserID='" + escapeSql(userID) +
                         "' AND R=0 AND T=0";
@@ -488,6 +490,7 @@ namespace DataAccess
                                 }//If
                             }//If
                         }//If
+                        }
                     }//If
                 }//If
 
@@ -688,6 +691,8 @@ namespace DataAccess
                         sql = "SELECT AcActID,AcSuperID FROM AcMast  " + Settings.dbNoLockString + "  WHERE AcMastID='" + escapeSql(acMastID) + "' AND R=0 AND T=0";
                         DataSet dsSuperID = dbLocal.ExecuteDataset(connection, CommandType.Text, sql);
 
+                        if (dsSuperID.Tables[0].Rows.Count > 0)
+                        {
                         sql = "SELECT ValueType,NumValue,DtValue,CharValue,CharSubValue  FROM UserConfigForBranch  " + Settings.dbNoLockString + "  " +
                         "WHERE ConfigMastID='" + escapeSql(configMastID) + "' AND AcActID='" + dsSuperID.Tables[0].Rows[0]["AcActID"] + "' AND AppUserID='" + escapeSql(userID) +
                         "' AND R=0 AND T=0 and LocID ='" + escapeSql(strLocId) + "'";
@@ -717,6 +722,7 @@ namespace DataAccess
                                 }//If
                             }//If
                         }//If
+                        }
                     }//If
                 }//If
 
