@@ -116,8 +116,10 @@ namespace DataAccess
         public string getLastBackUpDate()
         {
             DataBase db = new DataBase();
-            IDbConnection conn = db.GetConnection();
-            return getLastBackUpDate(conn.Database);
+            using (IDbConnection conn = db.GetConnection())
+            {
+                return getLastBackUpDate(conn.Database);
+            }
         }
 
         public string getLastBackUpDate(string dbName)
@@ -146,8 +148,10 @@ namespace DataAccess
         public string getLastBackUpLogDate()
         {
             DataBase db = new DataBase();
-            IDbConnection conn = db.GetConnection();
-            return getLastBackUpLogDate(conn.Database);
+            using (IDbConnection conn = db.GetConnection())
+            {
+                return getLastBackUpLogDate(conn.Database);
+            }
         }
 
 
@@ -273,7 +277,7 @@ namespace DataAccess
             {
                 throw ex;
             }
-            return double.Parse(tmpScalar.ToString());
+            return (tmpScalar == null || tmpScalar == DBNull.Value) ? 0 : double.Parse(tmpScalar.ToString());
         }// end of getDataBaseSize()
 
         public string getSQLServerVersion()
@@ -401,7 +405,7 @@ namespace DataAccess
             {
                 throw ex;
             }
-            return tmpScalar.ToString();
+            return tmpScalar != null ? tmpScalar.ToString() : string.Empty;
         }
 
         public string getLastScheduleRunDt(string strApp)
@@ -421,7 +425,7 @@ namespace DataAccess
                 throw ex;
             }
             
-            return tmpScalar.ToString();
+            return tmpScalar != null ? tmpScalar.ToString() : string.Empty;
         }
 
         #endregion
@@ -845,7 +849,7 @@ namespace DataAccess
                     aisCustId = dataSource[2];
                 }
             }
-            else if (conn.DataSource.ToLower().EndsWith("database.windows"))
+            else if (conn.DataSource.ToLower().Contains("database.windows"))
             {
                 CompanyDB cls = new CompanyDB();
                 cls.setAppCustID(out branchId, out aisCustId);
