@@ -67,7 +67,7 @@ namespace DataAccess
         }
         public DataSet getentityproperty(String denomiId)
         {   
-            string strSql = "SELECT Denomi.* FROM Denomi " + Settings.dbNoLockString + " WHERE (Denomi.R = 0) AND Denomi.DenomiId='" + denomiId + "'";
+            string strSql = "SELECT Denomi.* FROM Denomi " + Settings.dbNoLockString + " WHERE (Denomi.R = 0) AND Denomi.DenomiId='" + (denomiId == null ? null : denomiId.Replace("'", "''")) + "'";
             DataSet dsResult;
              DataBase dataBase = new DataBase();
             using (IDbConnection conn=dataBase.GetConnection())
@@ -98,7 +98,7 @@ namespace DataAccess
         public DataSet getDenomination(string dt, string locId)
         {    
             string strSql = "SELECT Denomi.* FROM Denomi " + Settings.dbNoLockString + " WHERE R = 0 AND T = 0 " +
-                            " AND Dt = '" + dt + "' AND LocId ='" + locId + "'";
+                            " AND Dt = '" + (dt == null ? null : dt.Replace("'", "''")) + "' AND LocId ='" + (locId == null ? null : locId.Replace("'", "''")) + "'";
             DataSet dsResult;
              DataBase dataBase = new DataBase();
             using (IDbConnection conn = dataBase.GetConnection())
