@@ -49,7 +49,7 @@ namespace DataAccess
         {
             DataBase dataBase = new DataBase();
             string strSql =  "SELECT DocTrType.* from DocTrType" +
-                             " where DocTrtype.DocTrTypeId ='" + docTrTypeId + "'";
+                             " where DocTrtype.DocTrTypeId ='" + (docTrTypeId ?? string.Empty).Replace("'", "''") + "'";
 
             DataSet dsResult;
             using (IDbConnection conn = dataBase.GetConnection())
