@@ -108,19 +108,19 @@ namespace DataAccess
         public string getElementType(string elementID)
         {
             string strSql = "SELECT ElementType FROM Element " + Settings.dbNoLockString +
-                            " WHERE ElementID = '" + elementID + "' AND R = 0 AND T = 0" ;
+                            " WHERE ElementID = '" + elementID.Replace("'", "''") + "' AND R = 0 AND T = 0" ;
             object objResult;
             DataBase dataBase = new DataBase();
             using (IDbConnection conn = dataBase.GetConnection())
             {
                 objResult = dataBase.ExecuteScalar(conn, CommandType.Text, strSql); ;
             }
-            return objResult.ToString();
+            return objResult != null ? objResult.ToString() : string.Empty;
         }
         public int getElementOrd(string elementID)
         {
             string strSql = "SELECT ElementOrd FROM Element " + Settings.dbNoLockString +
-                            " WHERE ElementID = '" + elementID + "' AND R = 0 AND T = 0";
+                            " WHERE ElementID = '" + elementID.Replace("'", "''") + "' AND R = 0 AND T = 0";
             object objResult;
            DataBase dataBase = new DataBase();
             using (IDbConnection conn = dataBase.GetConnection())
