@@ -14,7 +14,7 @@ namespace DataAccess
 		public DataSet fillByID(DataSet ds,string appUserID)
 		{
 			DataBase dataBase=new DataBase();
-			string strsql = "SELECT * FROM Favorite where Favorite.R=0 and Favorite.T=0 and Favorite.AppUserId='"+ appUserID +"' order by Printorder";
+			string strsql = "SELECT * FROM Favorite where Favorite.R=0 and Favorite.T=0 and Favorite.AppUserId='"+ quoteValue(appUserID) +"' order by Printorder";
 			
 			using(IDbConnection conn=dataBase.GetConnection())
 			{				
@@ -32,8 +32,8 @@ namespace DataAccess
             strsql += " FROM         Favorite " +
                           " INNER JOIN ";
             strsql = strsql + " MenuItem ON Favorite.MenuItemId = MenuItem.MenuItemId AND MenuItem.R = 0 AND MenuItem.T = " +
-                "0 AND MenuItem.SoftwareId='" + softwareId + "'";
-            strsql = strsql + " where Favorite.R=0 and Favorite.T=0 and Favorite.AppUserId='" + appUserId + "' order by Favorite.Printorder";
+                "0 AND MenuItem.SoftwareId='" + quoteValue(softwareId) + "'";
+            strsql = strsql + " where Favorite.R=0 and Favorite.T=0 and Favorite.AppUserId='" + quoteValue(appUserId) + "' order by Favorite.Printorder";
 
 			using(IDbConnection conn=dataBase.GetConnection())
 			{				
@@ -68,6 +68,11 @@ namespace DataAccess
             }
 		}
 		
+		private static string quoteValue(string value)
+		{
+			return value == null ? null : value.Replace("'", "''");
+		}
+
 		private void replanceTranNo(DataSet ds)
 		{
 			string tNo=TranDB.getTranNo();
@@ -81,7 +86,7 @@ namespace DataAccess
         public string getByMenuItemId(string menuItemId)
         {
             DataBase dataBase = new DataBase();
-            string strsql = "SELECT FavoriteId,AppUserId FROM Favorite where Favorite.R=0 and Favorite.T=0 and Favorite.MenuItemId='" + menuItemId + "' order by Printorder";
+            string strsql = "SELECT FavoriteId,AppUserId FROM Favorite where Favorite.R=0 and Favorite.T=0 and Favorite.MenuItemId='" + quoteValue(menuItemId) + "' order by Printorder";
             string result;
 
             using (IDbConnection conn = dataBase.GetConnection())
@@ -95,8 +100,8 @@ namespace DataAccess
         {
             DataBase dataBase = new DataBase();
             
-            string strsql = "SELECT FavoriteId,AppUserId FROM Favorite where Favorite.R=0 and Favorite.T=0 and Favorite.MenuItemId='" + menuItemId
-                            +"' and Favorite.AppUserId='" +appuserId +"' order by Printorder";
+            string strsql = "SELECT FavoriteId,AppUserId FROM Favorite where Favorite.R=0 and Favorite.T=0 and Favorite.MenuItemId='" + quoteValue(menuItemId)
+                            +"' and Favorite.AppUserId='" +quoteValue(appuserId) +"' order by Printorder";
             string strReturn = string.Empty;
             using (IDbConnection conn = dataBase.GetConnection())
             {
