@@ -18,10 +18,13 @@ namespace DataAccess
    {
     DataBase objDB = new DataBase();
     objDB.prepareDsForUpdation(ds, entry, objDB.GetEntrydt(), string.Empty);
-    System.Data.IDbTransaction idbT = objDB.GetConnection().BeginTransaction(IsolationLevel.ReadCommitted);
-    objDB.UpdateDataset(ds, entry, idbT);
-    objDB.UpdateDataForHO(ds, entry, idbT, "ywise", "ywiseId");
-    idbT.Commit();
+    using (System.Data.IDbConnection conn = objDB.GetConnection())
+    using (System.Data.IDbTransaction idbT = conn.BeginTransaction(IsolationLevel.ReadCommitted))
+    {
+     objDB.UpdateDataset(ds, entry, idbT);
+     objDB.UpdateDataForHO(ds, entry, idbT, "ywise", "ywiseId");
+     idbT.Commit();
+    }
     return true;
    }
    catch (Exception err)
