@@ -52,7 +52,7 @@ namespace DataAccess
        }
        public DataSet getExportMasterListByID(string exportMastID)
        {
-           string strsql = "SELECT * FROM IntExportDet WHERE R=0 AND T=0 AND IntExportDetID =@exportMastID";
+           string strsql = "SELECT * FROM IntExportMast WHERE R=0 AND T=0 AND IntExportMastID =@exportMastID";
            DataSet dsTemp;
            DataBase objBase = new DataBase();
            using (System.Data.IDbConnection conn = objBase.GetConnection())
