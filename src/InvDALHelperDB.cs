@@ -316,8 +316,8 @@ namespace DataAccess
             DataBase dBase = new DataBase();
 
             string itmQry = "SELECT ItAll.ItMastID,ItAll.ItName,ItAll.CitCode,itall.unitid, itall.unitname,itrefmast.itrefmastid, itrefmast.TrackNo " +
-                    " FROM Itall " + Common.Settings.dbNoLockString + " left join itrefmast " + Common.Settings.dbNoLockString + " on itall.itmastid = itRefMast.itmastid WHERE (Itall.R = 0) AND (Itall.T = 0) AND " 
-                     + " ItRefMast.R = 0 and ItRefMast.T = 0 and " + strCondi + "";
+                    " FROM Itall " + Common.Settings.dbNoLockString + " left join itrefmast " + Common.Settings.dbNoLockString + " on itall.itmastid = itRefMast.itmastid AND ItRefMast.R = 0 and ItRefMast.T = 0 WHERE (Itall.R = 0) AND (Itall.T = 0) AND " 
+                     + " " + strCondi + "";
 
             // Fill the dataset 
             using (IDbConnection dbConn = dBase.GetConnection())
