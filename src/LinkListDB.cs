@@ -27,6 +27,7 @@ namespace DataAccess
 							+ " group by acmast.AcMastId ) as InnerQuery " 
 							+ " on Voucher.Acmastid = innerquery.acMastId"
 							+ " Where Voucher.AcSubID = '" + sqlSafe(strAcMastId) + "' and voucher.Dt<='" + sqlSafe(strTDt) + "' and Voucher.T= 0 and Voucher.R = 0"
+							+ " and Voucher.LocID = '" + sqlSafe(strLocID) + "' and Voucher.SecId = '" + sqlSafe(strSecID) + "'"
 							+ " group by voucher.AcMastID,innerquery.Cr,InnerQuery.Dr"
 							+ " ) as OuterSql "
 							+ " left join Account on Outersql.AcMastId = account.AcmastId and Account.linksub = 1 "
