@@ -176,7 +176,7 @@ namespace DataAccess
                               " ON PrdSlabTr.PrdSlabTypeId = Allmast.allmastid " +
                               " AND Allmast.R = 0 " +
                               " WHERE PrdSlabTr.R = 0 AND PrdSlabTr.T = 0 AND " + paraCondiString +
-                              " ORDER BY PrdSlabTr.TNO ,PrdSlabTr.Dt DESC";
+                              " ORDER BY PrdSlabTr.TNO DESC ,PrdSlabTr.Dt DESC";
 
             DataSet dstaion;
 
