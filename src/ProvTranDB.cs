@@ -90,12 +90,14 @@ namespace DataAccess
         public bool postEntryMode(ProvTrDS provTrDS, EntryEnum entry, int billTypeSecurity)
         {
             string tableName = "ProvTrMast";
+            string KeyFld = "ProvTrMastId";
 
             string vcTypeId = provTrDS.Tables["ProvTrMast"].Rows[0]["VcTypeId"].ToString();
 
             if (vcTypeId == "#403")
             {
                 tableName = "BillMast";
+                KeyFld = "BillMastId";
             }
 
             IDbTransaction transaction = null;
@@ -119,7 +121,7 @@ namespace DataAccess
 
                     dataBase.UpdateDataset(provTrDS, entry, transaction);
 
-                    dataBase.UpdateDataForHO(provTrDS, entry, transaction, "ProvTrMast", "ProvTrMastId");
+                    dataBase.UpdateDataForHO(provTrDS, entry, transaction, tableName, KeyFld);
 
                     transaction.Commit();
                     return true;
