@@ -23,7 +23,7 @@ namespace DataAccess
                 using (IDbConnection conn = dataBase.GetConnection())
                 {
                    
-                    string sSql = "select top 1 RemoteUserId from RemoteUser where status=0 or startdt > connectdt and startdt < dateadd(MINUTE, 10, ConnectDt)";
+                    string sSql = "select top 1 RemoteUserId from RemoteUser with (updlock, readpast, rowlock) where status=0 or startdt > connectdt and startdt < dateadd(MINUTE, 10, ConnectDt)";
                     IDbTransaction transaction = conn.BeginTransaction(IsolationLevel.ReadCommitted);
 
                     oRetVal = dataBase.ExecuteScalar(transaction, CommandType.Text, sSql);
