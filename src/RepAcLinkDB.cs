@@ -52,7 +52,10 @@ namespace DataAccess
             }
             finally
             {
-                transaction.Dispose();
+                if (transaction != null)
+                {
+                    transaction.Dispose();
+                }
             }
         }
         #endregion
