@@ -60,7 +60,8 @@ namespace DataAccess
             }
             finally
             {
-                trans.Dispose();
+                if (trans != null)
+                    trans.Dispose();
             }
         }
 
@@ -108,7 +109,8 @@ namespace DataAccess
             }
             finally
             {
-                trans.Dispose();
+                if (trans != null)
+                    trans.Dispose();
             }
         }
 
@@ -218,7 +220,7 @@ namespace DataAccess
             DataBase db = new DataBase();
             string selectCommand = "SELECT Acmast.AcmastId FROM AcMast "
                 + Settings.dbNoLockString + " "
-                + "WHERE AcMast.R=0 AND AcMast.Account ='" + paraAccount + "'";
+                + "WHERE AcMast.R=0 AND AcMast.Account ='" + escapeQuotes(paraAccount) + "'";
             using (IDbConnection con = db.GetConnection())
             {
                 return (string)db.ExecuteScalar(con, CommandType.Text, selectCommand);
@@ -230,7 +232,7 @@ namespace DataAccess
             DataBase db = new DataBase();
             string selectCommand = "SELECT Acmast.AcmastId FROM AcMast "
                 + Settings.dbNoLockString + " "
-                + "WHERE AcMast.R=0 AND AcMast.Account ='" + paraAccount + "' AND AcMast.acparentid ='" + paraAcParentId + "'";
+                + "WHERE AcMast.R=0 AND AcMast.Account ='" + escapeQuotes(paraAccount) + "' AND AcMast.acparentid ='" + paraAcParentId + "'";
             using (IDbConnection con = db.GetConnection())
             {
                 return (string)db.ExecuteScalar(con, CommandType.Text, selectCommand);
