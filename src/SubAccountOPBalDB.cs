@@ -46,7 +46,7 @@ namespace DataAccess
                                 else
                                 {
                                     dr["OpCr"] = 0;
-                                    dr["OpDr"] = dr["OpAmt"];
+                                    dr["OpDr"] = System.Math.Abs(decOpAmt);
                                 }
                                 break;
                             case "#ACMASINVINSHARES":
@@ -60,7 +60,7 @@ namespace DataAccess
                                 else
                                 {
                                     dr["OpDr"] = 0;
-                                    dr["OpCr"] = dr["OpAmt"];
+                                    dr["OpCr"] = System.Math.Abs(decOpAmt);
                                 }
                                 break;
                             default:
