@@ -34,7 +34,10 @@ namespace DataAccess
             }
             finally
             {
-                dbTran.Dispose();
+                if (dbTran != null)
+                {
+                    dbTran.Dispose();
+                }
             }
             return true;
         }
