@@ -99,10 +99,7 @@ namespace DataAccess
                 dataBase.addInParameter(cmd, "@appUserID", DbType.String, appUserid);
                 dataBase.addInParameter(cmd, "@menuItemId",DbType.String,null);
                 dataBase.addInParameter(cmd, "@rightsfor", DbType.String, null);
-                    try
-                    { menuItemDS = dataBase.ExecuteDataset(conn, cmd); }
-                    catch (Exception e)
-                    { e.Message.ToString(); }
+                menuItemDS = dataBase.ExecuteDataset(conn, cmd);
 
                 return menuItemDS;
             }
