@@ -563,7 +563,7 @@ namespace DataAccess
                     DateTime entryDate = dataBase.GetEntrydt();
                     MemoryStream dataStream = new MemoryStream();
                     copyBranchDS.WriteXml(dataStream, XmlWriteMode.WriteSchema);
-                    byte[] byteData = dataStream.GetBuffer();
+                    byte[] byteData = dataStream.ToArray();
 
                     DataRow drow;
                     drow = dataForBrDS.Tables["DataForBR"].NewRow();
