@@ -203,7 +203,11 @@ namespace DataAccess
             {
                 dsObj = dataBase.ExecuteScalar(conn, CommandType.Text, qry);
             }
-            return dsObj.ToString();
+            if ((dsObj != null) && (dsObj != DBNull.Value))
+            {
+                return dsObj.ToString();
+            }
+            return string.Empty;
         }
 
         public DataSet getFactTableID(string billmastID)
