@@ -67,7 +67,8 @@ namespace DataAccess
                 }
                 finally
                 {
-                    transaction.Dispose();
+                    if (transaction != null)
+                        transaction.Dispose();
                 }
             }
         }

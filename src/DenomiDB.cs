@@ -34,7 +34,8 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null)
+                    tran.Dispose();
             }
         }
         public void fillByID(DataSet denomiDS, string denomiId)

@@ -37,7 +37,8 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null)
+                    tran.Dispose();
             }
         }
         public void fillByAcSuperIDList(DataSet ds , string acSuperIDInList)

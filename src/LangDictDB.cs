@@ -49,7 +49,8 @@ namespace DataAccess
 			}
 			finally
 			{
-				tran.Dispose();
+				if (tran != null)
+					tran.Dispose();
 			}
 		}
 		#endregion

@@ -53,7 +53,8 @@ namespace DataAccess
             }
             finally
             {
-                transaction.Dispose();
+                if (transaction != null)
+                    transaction.Dispose();
             }
         }
 

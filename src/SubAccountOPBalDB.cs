@@ -106,7 +106,8 @@ namespace DataAccess
             }
             finally
             {
-                dbTran.Dispose();
+                if (dbTran != null)
+                    dbTran.Dispose();
             }
         }
 

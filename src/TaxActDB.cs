@@ -33,7 +33,8 @@ namespace DataAccess
             }
             finally
             {
-                dbTran.Dispose();
+                if (dbTran != null)
+                    dbTran.Dispose();
             }
         }
 

@@ -128,7 +128,8 @@ namespace DataAccess
             finally
             {
 
-                tran.Dispose();
+                if (tran != null)
+                    tran.Dispose();
             }
         }
 

@@ -55,7 +55,8 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null)
+                    tran.Dispose();
             }
 
             return boolSend;
@@ -98,7 +99,8 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null)
+                    tran.Dispose();
             }
 
             return boolSend;
@@ -662,7 +664,8 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null)
+                    tran.Dispose();
             }
 
             return isSuccess;
