@@ -39,7 +39,7 @@ namespace DataAccess
                     + " OR SUM(AcSum.DR) <>0 "
                     + " ) AS TOTCRDR "
                     + " ON Account.AcMastId = TOTCRDR.AcMastId "
-                    + " WHERE Account.AcActId != '#ACACTCASH' AND  (ISNULL(" + Settings.dbFuncPfix + "AcOpBal(Account.AcmastId,'" + fromDate
+                    + " WHERE ISNULL(Account.AcActId,'') != '#ACACTCASH' AND  (ISNULL(" + Settings.dbFuncPfix + "AcOpBal(Account.AcmastId,'" + fromDate
                     + "','" + strYrStartDt + "','" + escapeSql(dr["LocSecID"]) + "','#ALL'),0) <> 0 "
                     + " OR ISNULL(TOTCRDR.CR,0)  <>0 OR ISNULL(TOTCRDR.DR,0) <>0) ORDER BY AccountGrp.Pname,Account.Pname";
                     db.FillDataset(dbConn, CommandType.Text, strQuery, dt, "RANDDWITHOP");

@@ -37,7 +37,7 @@ namespace DataAccess
                 "LEFT OUTER JOIN Account " + dbNoLockString + " ON voucher.AcMastId = Account.AcMastId AND Account.R = 0  " +
                 "LEFT OUTER JOIN DescACMast " + dbNoLockString + " ON VOUCHER.DescAcMastId = DescACMast.ACMASTID AND DescACMast.R = 0 " +
                 "WHERE Billmast.R = 0 AND Billmast.T = 0  AND Voucher.Dt >='" + EscapeSqlLiteral(fromDate) + "' AND Voucher.Dt<='" + EscapeSqlLiteral(toDate) + "' " +
-                "AND ACCOUNT.ACACTID != '#ACACTCASH' AND " + locString + " " +
+                "AND ISNULL(ACCOUNT.ACACTID,'') != '#ACACTCASH' AND " + locString + " " +
                 "GROUP BY voucher.AcMastId, Account.Account,Account.AccountK,Account.PrintOrder,Account.Pname, " +
                 "CASE WHEN Voucher.Dr >0 THEN 1 ELSE 0 END " +
                 "HAVING SUM(CASE DescACMast.ACACTID WHEN  '#ACACTCASH' THEN VOUCHER.DR ELSE 0.00 END ) + " +
@@ -79,7 +79,7 @@ namespace DataAccess
                 "LEFT OUTER JOIN Account " + dbNoLockString + " ON voucher.AcMastId = Account.AcMastId AND Account.R = 0  " +
                 "LEFT OUTER JOIN DescACMast " + dbNoLockString + " ON VOUCHER.DescAcMastId = DescACMast.ACMASTID AND DescACMast.R = 0 " +
                 "WHERE Billmast.R = 0 AND Billmast.T = 0  AND Voucher.Dt >='" + EscapeSqlLiteral(fromDate) + "' AND Voucher.Dt<='" + EscapeSqlLiteral(toDate) + "' " +
-                "AND ACCOUNT.ACACTID != '#ACACTCASH' AND " + locString + " " +
+                "AND ISNULL(ACCOUNT.ACACTID,'') != '#ACACTCASH' AND " + locString + " " +
                 "GROUP BY voucher.AcMastId, Account.Account,Account.AccountK,Account.PrintOrder,Account.Pname " +
                 "HAVING SUM(CASE DescACMast.ACACTID WHEN  '#ACACTCASH' THEN VOUCHER.DR ELSE 0.00 END ) + " +
                 " SUM(CASE DescACMast.ACACTID WHEN  '#ACACTCASH' THEN 0.00 ELSE VOUCHER.DR END ) + " +
@@ -228,7 +228,7 @@ namespace DataAccess
             "INNER JOIN voucher ON Billmast.BillmastId = voucher.BillMastId AND voucher.R = 0  " +
             "INNER JOIN AppUser ON Billmast.UID = AppUser.AppUserId  " +
             "LEFT JOIN Narration " + dbNoLockString + " ON Billmast.BillmastId = Narration.BillmastId AND Narration.R = 0 " +
-            "LEFT JOIN Account " + dbNoLockString + " ON Voucher.AcmastId = Account.AcmastId AND Account.R = 0 AND Account.AcActId != '#ACACTCASH' " +
+            "LEFT JOIN Account " + dbNoLockString + " ON Voucher.AcmastId = Account.AcmastId AND Account.R = 0 AND ISNULL(Account.AcActId,'') != '#ACACTCASH' " +
             "LEFT JOIN AcHead " + dbNoLockString + " ON Voucher.AcheadId = Achead.acmastId AND Achead.R = 0  " +
             "LEFT JOIN AcSub " + dbNoLockString + " ON Voucher.AcSubId = AcSub.AcmastId AND AcSub.R = 0 " +
             "LEFT JOIN AcmastK " + dbNoLockString + " ON AcSub.AcmastId = AcmastK.AcmastId AND Acmastk.R = 0 AND Acmastk.Lang ='" + Common.Settings.generalSetting.lang  + "'  " +

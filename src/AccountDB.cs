@@ -939,7 +939,7 @@ namespace DataAccess
                             " HAVING SUM(AcSum.CR) <>0  OR SUM(AcSum.DR) <>0 " +
                             " ) AS TOTCRDR " +
                             " ON Account.AcMastId = TOTCRDR.AcMastId " +
-                            " WHERE Account.AcActId != '#ACACTCASH' " +
+                            " WHERE ISNULL(Account.AcActId,'') != '#ACACTCASH' " +
                             " ORDER BY TOTCRDR.LocSecName,AccountGrp.Pname,Account.Pname";
             DataSet ds;
             DataBase vdb = new DataBase();
