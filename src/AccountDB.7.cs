@@ -846,7 +846,7 @@ namespace DataAccess
 
             using (IDbConnection cnOLEDB = DB.GetConnection())
             {
-                Type =(int) DB.ExecuteScalar(cnOLEDB, CommandType.Text, cmdString);
+                Type = Convert.ToInt32(DB.ExecuteScalar(cnOLEDB, CommandType.Text, cmdString));
             }
             return Type;
         }

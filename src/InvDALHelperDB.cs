@@ -336,7 +336,7 @@ namespace DataAccess
             DataBase dBase = new DataBase();
             using (IDbConnection dbConn = dBase.GetConnection())
             {
-                retVal = (int)dBase.ExecuteScalar(dbConn, CommandType.Text ,itmQry);                
+                retVal = Convert.ToInt32(dBase.ExecuteScalar(dbConn, CommandType.Text ,itmQry));                
             }
             
             return retVal;

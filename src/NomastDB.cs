@@ -179,7 +179,7 @@ namespace DataAccess
             string strSql = "Select isnull(BrPrefixType,0) as BrPrefixType from NoMast  " + Settings.dbNoLockString + "  Where NoMastId='" + sqlValue(noMastId) + "' and R=0 and T=0";
             using (IDbConnection conn = db.GetConnection())
             {
-                result = (int)db.ExecuteScalar(conn, CommandType.Text, strSql);
+                result = Convert.ToInt32(db.ExecuteScalar(conn, CommandType.Text, strSql));
             }
             return result;
         }

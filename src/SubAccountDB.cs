@@ -518,7 +518,7 @@ namespace DataAccess
             DataBase db = new DataBase();
             using (IDbConnection con = db.GetConnection())
             {
-                isClosed = Int32.Parse(db.ExecuteScalar(con, CommandType.Text, selectCommand).ToString());
+                isClosed = Convert.ToInt32(db.ExecuteScalar(con, CommandType.Text, selectCommand));
             }
             return isClosed;
         }
@@ -551,7 +551,7 @@ namespace DataAccess
             DataBase db = new DataBase();
             using (IDbConnection con = db.GetConnection())
             {
-                isDisabled = Int32.Parse(db.ExecuteScalar(con, CommandType.Text, selectCommand).ToString());
+                isDisabled = Convert.ToInt32(db.ExecuteScalar(con, CommandType.Text, selectCommand));
             }
             return isDisabled;
         }
