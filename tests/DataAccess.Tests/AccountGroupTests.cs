@@ -133,7 +133,8 @@ namespace DataAccess.Tests
         {
             Load("AcSub", "AcMastId,AcSuperId,OpAmt,OpCr,OpDr,OpInt,OpProduct,OpActualInt,OpPaidInt,OpIntDiff,DivDue,OpPInt,OpIntDt,LastTranDt,BmrNo,BmrDt",
                 "S1", "#ACMASSHARECAPITAL", 500m, 0m, 0m, 0m, 0m, 0m, 0m, 0m, 0m, 0m, "2026-04-01", null, "BM7", null,
-                "S2", "#ACMASLOANS", 0m, 100m, 300m, 0m, 0m, 0m, 0m, 0m, 0m, 0m, null, null, null, null);
+                "S2", "#ACMASLOANS", 0m, 100m, 300m, 0m, 0m, 0m, 0m, 0m, 0m, 0m, null, null, null, null,
+                "S3", "#ACMASDEPOSITLIABILITIES", -50m, 0m, 0m, 0m, 0m, 0m, 0m, 0m, 0m, 0m, null, null, null, null);
             DataSet list = new SubAccountOPBalDB().getAcSubOpBalList("AcSub.AcParentId='H1'", "AcSub.Account");
             Assert.EndsWith("WHERE AcSub.AcParentId='H1' ORDER BY AcSub.Account", Sql("FROM AcSub"));
 
@@ -144,6 +145,7 @@ namespace DataAccess.Tests
             Assert.EndsWith(",OpIntDt = '2026-04-01' WHERE R = 0 AND T = 0 AND AcmastId ='S1'", updates[0].CommandText);
             Assert.StartsWith("Update AcOP Set OpAmt = 200, OpCr =100, OpDr =300,", updates[1].CommandText);
             Assert.EndsWith("WHERE R = 0 AND T = 0 AND AcmastId ='S2'", updates[1].CommandText);
+            Assert.StartsWith("Update AcOP Set OpAmt = -50, OpCr =0, OpDr =50,", updates[2].CommandText);
             Assert.Contains("BMRNO ='BM7'", Sql("Update AcExtra"));
             Assert.EndsWith("AcmastId ='S1'", Sql("Update AcExtra"));
         }
@@ -300,6 +302,12 @@ namespace DataAccess.Tests
 
             Load("ElementAc", "VoAcmastID", "V7");
             Assert.Equal("V7", new ElementDB().getElementAccount("A1", "#INT"));
+        }
+
+        [Fact]
+        public void AnElementWithNoRowHasNoType()
+        {
+            Assert.Equal("", new ElementDB().getElementType("E9"));
         }
     }
 }

@@ -532,6 +532,13 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void ABillTypeWithNoSettingsNeitherLocksAfterPrintNorHasASaveType()
+        {
+            Assert.False(new BillSetDB().isLockAfterPrint("B1"));
+            Assert.Equal(0, new BillSetDB().getSaveType("B1"));
+        }
+
+        [Fact]
         public void TradeConfigItemHasTheAccountsOfTheTaxRateOrNone()
         {
             Load("Tradeconfig", "TradeHeadId,TradeSubId,VatHeadId", "H1", null, "V1");

@@ -76,6 +76,7 @@ namespace DataAccess.Tests
             Assert.Equal("Sales.Bill", data["FactTableId"]);
             Assert.Equal("TN5", data["TNO"]);
             Assert.Equal("N1", data["NotifyId"]);
+            Assert.DoesNotContain((byte)0, (byte[])data["ByteData"]);
             DataSet sent = new DataSet();
             sent.ReadXml(new MemoryStream((byte[])data["ByteData"]));
             Assert.Equal("bill", sent.Tables["Form"].Rows[0]["Remark"]);

@@ -229,6 +229,9 @@ namespace DataAccess.Tests
             Assert.Equal("Tally", log["LogDesc"]);
             Assert.Equal("EM1", log["FactTableId"]);
             Assert.Equal("EM1", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
+
+            Load("IntExportMast", "IntExportMastId,Name", "EM1", "Tally");
+            Assert.Equal("Tally", new InteropDataExportDB().getExportMasterListByID("EM1").Tables[0].Rows[0]["Name"]);
         }
 
         [Fact]

@@ -174,6 +174,16 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void AnAccountsConfigurationFallsBackToConfigMastWhenTheAccountHasNoRow()
+        {
+            Load("ConfigMast", "NumValue,ValueType,DtValue,CharValue", null, "S", null, "A4");
+
+            Assert.Equal("A4", new ConfigMastDB().getAcConfigSByAcMastID("CM1", "A9", "U1"));
+            Assert.Contains("FROM AcMast  " + Settings.dbNoLockString + "  WHERE AcMastID='A9'", Log[2].CommandText);
+            Assert.Equal(0, new ConfigMastDB().getConfigMastNByID("CM1"));
+        }
+
+        [Fact]
         public void AMissingConfigurationIsSoughtUnderTheSessionsUserAndRuleSet()
         {
             Config config = new ConfigMastDB().getConfigObjectByID("CM9");

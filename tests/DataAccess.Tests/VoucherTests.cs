@@ -88,6 +88,12 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void ABillWithNoNoticeHasNoNoticeActivity()
+        {
+            Assert.Equal("", new VoucherDB().getNoticeActIdByBillMastId("B1"));
+        }
+
+        [Fact]
         public void SavingAProvisionNumbersItAndLogsIt()
         {
             LoadNumberConfig(0);
@@ -103,13 +109,19 @@ namespace DataAccess.Tests
             Assert.Equal("PV1", Param(sent, "@FactTableId"));
         }
 
+        private static ProvTrDS NewBillProvision()
+        {
+            ProvTrDS ds = NewProvision("#403");
+            Row(ds.Tables["BillMast"], "BillMastId", "B3", "VcTypeId", "#403", "Dt", new DateTime(2027, 3, 31), "NoMastId", "NM1",
+                "NoEntryType", 1, "Pfix", "PB", "Vcno", 4, "SecId", "S1");
+            return ds;
+        }
+
         [Fact]
         public void AProvisionOfVoucherType403IsSavedAsItsBill()
         {
             LoadNumberConfig(0);
-            ProvTrDS ds = NewProvision("#403");
-            Row(ds.Tables["BillMast"], "BillMastId", "B3", "VcTypeId", "#403", "Dt", new DateTime(2027, 3, 31), "NoMastId", "NM1",
-                "NoEntryType", 1, "Pfix", "PB", "Vcno", 4, "SecId", "S1");
+            ProvTrDS ds = NewBillProvision();
 
             Assert.True(new ProvTranDB().post(ds, EntryEnum.Add));
 
@@ -118,6 +130,19 @@ namespace DataAccess.Tests
             Assert.Equal("BillMast", log["FactTable"]);
             Assert.Equal("B3", log["FactTableId"]);
             Assert.Equal("B3", Param(Sent("INSERT INTO DataForHo").Single(), "@FactTableId"));
+        }
+
+        [Fact]
+        public void AProvisionOfVoucherType403SavedInEntryModeSendsItsBillToHeadOffice()
+        {
+            LoadNumberConfig(0);
+
+            Assert.True(new ProvTranDB().postEntryMode(NewBillProvision(), EntryEnum.Add, 1));
+
+            Assert.Equal("PB4", Inserted("BillMast")["BillNo"]);
+            var sent = Sent("INSERT INTO DataForHo").Single();
+            Assert.Equal("BillMast", Param(sent, "@FactTable"));
+            Assert.Equal("B3", Param(sent, "@FactTableId"));
         }
 
         [Fact]
