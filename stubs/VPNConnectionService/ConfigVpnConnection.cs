@@ -1,5 +1,5 @@
 // Plain stand-in for the head office's service (which these machines don't have), not the service:
-// only the class that AccountDB.5.cs aliases.
+// only the class that AccountDB.CashChittaAndBalances.cs aliases.
 namespace VPNConnectionService
 {
     /// <summary>
