@@ -413,11 +413,11 @@ namespace DataAccess
                             + " FROM Billmast " + dbNoLockString
                             + " INNER JOIN AcRefDet " + dbNoLockString + " ON Billmast.BillmastId = AcRefDet.BillmastId AND AcRefDet.R = 0"
                             + " INNER JOIN AcRefMast " + dbNoLockString + " ON AcRefmast.AcRefMastId = AcRefDet.AcRefMastId AND AcRefMast.R = 0"
-                            + " LEFT OUTER JOIN Narration " + dbNoLockString + " ON Billmast.BillmastId = Narration.BillMastId "
+                            + " LEFT OUTER JOIN Narration " + dbNoLockString + " ON Billmast.BillmastId = Narration.BillMastId AND Narration.R = 0 "
                             + " INNER JOIN  VoucherBillType  " + dbNoLockString + "  ON Billmast.VcTypeSubId = VoucherBillType.VoucherbilltypeId "
                             + " left join billextra on billmast.billmastid = billextra.BillMastId and billextra.R = 0 "
                             + " Left join AcMast on billExtra.CollectorsubId = acmast.acmastid"
-                            + " WHERE Billmast.R = 0 AND Billmast.T = 0 AND Narration.R = 0 AND " + filterExpr + " ORDER BY Billmast.Dt,Billmast.TNo,AcRefMast.AcRefMastId";
+                            + " WHERE Billmast.R = 0 AND Billmast.T = 0 AND " + filterExpr + " ORDER BY Billmast.Dt,Billmast.TNo,AcRefMast.AcRefMastId";
 
             DataSet dsAcRef;
             DataBase db = new DataBase();

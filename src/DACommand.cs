@@ -59,7 +59,7 @@ namespace DataAccess
             DataSet objDS = new DataSet();
             using (IDbConnection objConn = objDB.GetConnection())
             {
-                objDS = objDB.ExecuteDataset(objConn, CommandType.Text, "Select GQOperatorId,OperatorSymbol,OperatorName from GQOperator where GQOperator.R=0 and GQOperator.T=0 and GQOperatorID='#Opt1' or GQOperatorID='#Opt2'  ");
+                objDS = objDB.ExecuteDataset(objConn, CommandType.Text, "Select GQOperatorId,OperatorSymbol,OperatorName from GQOperator where GQOperator.R=0 and GQOperator.T=0 and (GQOperatorID='#Opt1' or GQOperatorID='#Opt2')  ");
             }
             return objDS;
         }

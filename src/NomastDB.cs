@@ -589,12 +589,13 @@ namespace DataAccess
             Number number = newNo(nomastId, locId, secId, date, null,
                 null, string.Empty, string.Empty, locpfix, secpfix, string.Empty,
                 tran, dataBase, AddSq);
+            number = setAccountNoAsPerNoMask(number, nomastId);
             if (getByID(nomastId).Tables[0].Rows[0]["BrPrefixType"].ToString().Trim()
                 == "1")
             {
                 number.no = filllocsecprefix(number.no, locpfix, secpfix);
             }
-            return setAccountNoAsPerNoMask(number, nomastId);
+            return number;
         }
         public Number newRefNo(string nomastId, string locId, string secId, string locpfix, string secpfix, DateTime date, IDbTransaction tran, DataBase dataBase)
         {
@@ -629,7 +630,7 @@ namespace DataAccess
                 str = dr["Saparator"] == null || dr["Saparator"] == DBNull.Value ? string.Empty : dr["Saparator"].ToString();
                 position = dr["SaparatorPosition"] == null || dr["SaparatorPosition"] == DBNull.Value ? 0 : int.Parse(dr["SaparatorPosition"].ToString());
 
-                if (dr["PrefixChar"].ToString() != "")
+                if (dr["PrefixChar"].ToString().Trim() != "")
                 {
                     prefixChar = char.Parse(dr["PrefixChar"].ToString().Trim());
                 }
@@ -777,7 +778,7 @@ namespace DataAccess
                             fDt = Utility.CleanDate(fDate.ToString());
                             tDt = Utility.CleanDate(tDate.ToString());
                             noconfigCondi = noconfigCondi + " AND " + myTable + "." + dtFieldName + ">= '" + fDt + "'";
-                            noconfigCondi = noconfigCondi + " AND " + myTable + "." + dtFieldName + "<= '" + tDt + "'";
+                            noconfigCondi = noconfigCondi + " AND " + myTable + "." + dtFieldName + "< '" + tDt + "'";
                             strMastID = getMastID(myTable, noFieldName,
                                 myRow[noFieldName].ToString(), noconfigCondi, tran, dataBase);
                             break;
@@ -812,7 +813,7 @@ namespace DataAccess
                             string monStart_S_Dt = Utility.CleanDate(monStartDt.ToString());
                             string monEnd_S_Dt = Utility.CleanDate(monEndDt.ToString());
                             noconfigCondi = noconfigCondi + " AND " + myTable + "." + dtFieldName + ">= '" + monStart_S_Dt + "'";
-                            noconfigCondi = noconfigCondi + " AND " + myTable + "." + dtFieldName + "<= '" + monEnd_S_Dt + "'";
+                            noconfigCondi = noconfigCondi + " AND " + myTable + "." + dtFieldName + "< '" + monEnd_S_Dt + "'";
                             strMastID = getMastID(myTable, noFieldName,
                                 myRow[noFieldName].ToString(), noconfigCondi, tran, dataBase);
                             break;
@@ -1332,7 +1333,7 @@ namespace DataAccess
                         retBl = false;
                     }
                 }
-                if (acMastRow["VcNo"] == null || int.Parse(acMastRow["VcNo"].ToString()) == 0)
+                if (acMastRow["VcNo"] == DBNull.Value || int.Parse(acMastRow["VcNo"].ToString()) == 0)
                 {
                     retBl = false;
                 }

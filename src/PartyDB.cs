@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.Common;
 using Common;
 
 namespace DataAccess
@@ -260,12 +261,15 @@ namespace DataAccess
                             "PartyAll.VillageName, PartyAll.AreaName,partyall.TalukName  ,PartyAll.DistrictName, " +
                             "PartyMem.name AS memName,PartyMem.PhoneCode,PartyMem.PhoneNo,PartyMem.Code " +
                             "FROM  PartyAll Left JOIN " +
-                            "PartyMem ON PartyAll.PartyMastId = PartyMem.PartyMastId Order By PartyAll.VCNo,PartyMem.Code";
+                            "PartyMem ON PartyAll.PartyMastId = PartyMem.PartyMastId " +
+                            "WHERE PartyAll.PartyMastId IN (SELECT AcSub.PartyMastId FROM AcSub WHERE AcSub.AcParentId = @ParentId) Order By PartyAll.VCNo,PartyMem.Code";
             DataSet myDataSet;
             DataBase dataBase = new DataBase();
+            DbCommand cmd = dataBase.getSqlStringCommand(strSQL);
+            dataBase.addInParameter(cmd, "@ParentId", DbType.String, strParentId);
             using (IDbConnection conn = dataBase.GetConnection())
             {
-                myDataSet = dataBase.ExecuteDataset(conn, CommandType.Text, strSQL);
+                myDataSet = dataBase.ExecuteDataset(conn, cmd);
             }
 
             return myDataSet;

@@ -30,14 +30,16 @@ namespace DataAccess
                              + @" sum( PurchQty- SalesQty) as BalQty , "
                              + @" sum(MPurchQty-MSalesQty) as BalMQty , "
                              + @" sum(TPurchQty-TSalesQty)* 0.001 as BalTQty  from ItAll " + Common.Settings.dbNoLockString + "  "
-                             + @" LEFT JOIN BILLSUM " + Common.Settings.dbNoLockString + "  ON ITALL.ITMASTID = BILLSUM.ITMASTID  "
+                             + @" LEFT JOIN BILLSUM " + Common.Settings.dbNoLockString + "  ON ITALL.ITMASTID = BILLSUM.ITMASTID AND BILLSUM.dt <= @dtAsOn "
                              + @"where " + strCondi + @" AND ItAll.R=0 and ItAll.T=0 and ItAll.type=2  "
                              + @"GROUP BY ItAll.ITMASTID,itAll.ItparentID,itAll.ItGrpName,itAll.stockCount,itall.PipeMtr," + strGroupBy + " "
                              + @"ORDER BY " + strOrderBy;
             #endregion
             DataSet ds;
+            DbCommand dbCmd = db.getSqlStringCommand(cmdstring);
+            db.addInParameter(dbCmd, "@dtAsOn", DbType.DateTime, dtAsOn);
             using (IDbConnection dbConn = db.GetConnection())
-                ds = db.ExecuteDataset(dbConn, CommandType.Text, cmdstring);
+                ds = db.ExecuteDataset(dbConn, dbCmd);
 
             return ds;
 
@@ -959,7 +961,7 @@ namespace DataAccess
 
            @"FROM ItRefDet inner join itmast on ItRefDet.ItMastId = ItMast.ItmastId " +
             @"LEFT JOIN ITMAST as ItParent on itmast.itparentid = itParent.itmastid " +
-             @"LEFT JOIN RACK ON ItRefDet.RackId = Rack.Rackid LEFT JOIN ITRefMast ON ItRefDet.itrefmastid = ITRefMast.ITMASTID " +
+             @"LEFT JOIN RACK ON ItRefDet.RackId = Rack.Rackid LEFT JOIN ITRefMast ON ItRefDet.itrefmastid = ITRefMast.itrefmastid " +
                              @" WHERE ItRefDet.r =0 and ItRefDet.t = 0 and  " + strCondi + "" +
                               @" and ItRefDet.Dt <='" + dtAsOn + @"' " +
             @"GROUP BY ItRefDet.ITMASTID,ItRefDet.itrefmastid, ItRefDet.RackId, ItRefDet.StockBookId, ItParent.ItName,  " +

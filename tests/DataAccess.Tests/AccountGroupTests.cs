@@ -164,6 +164,16 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void TheReferenceSubLedgerKeepsBillsWithoutANarration()
+        {
+            Load("Billmast", "BillmastId,Narration", "B1", null);
+
+            Assert.Equal("B1", new AcRefDB().getAcRefSubLedger("AcRefDet.AcSubId='S1'", "").Tables[0].Rows[0]["BillmastId"]);
+            Assert.Contains("ON Billmast.BillmastId = Narration.BillMastId AND Narration.R = 0 ", Log.Single().CommandText);
+            Assert.Contains("WHERE Billmast.R = 0 AND Billmast.T = 0 AND AcRefDet.AcSubId='S1' ORDER BY", Log.Single().CommandText);
+        }
+
+        [Fact]
         public void OnAccountBalancesAreReadFromTheReferenceSums()
         {
             Load("AcRefSum", "AcMastId,AcSubId,AcRefMastId,Bal", "A1", "S1", null, 40m);
@@ -272,6 +282,18 @@ namespace DataAccess.Tests
 
             Assert.Equal("DUPLICATE NUMBER", refused.Message);
             Assert.Empty(Sent("INSERT"));
+        }
+
+        [Fact]
+        public void ABranchAccountWithoutANumberIsRefused()
+        {
+            SubAccountDS ds = NewSubAccount();
+            ds.Tables["Acmast"].Rows[0]["Account"] = "0012";
+            ds.Tables["Acmast"].Rows[0]["Vcno"] = DBNull.Value;
+
+            Exception refused = Assert.Throws<Exception>(() => new BranchAcDB().post(ds, EntryEnum.Edit));
+
+            Assert.Equal("DUPLICATE NUMBER", refused.Message);
         }
 
         [Fact]

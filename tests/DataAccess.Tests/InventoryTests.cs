@@ -179,6 +179,24 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void AccountedStockCountsOnlyTheBillsUpToTheDayAsked()
+        {
+            Load("ItAll", "ItMastId,BalQty", "I1", 4m);
+
+            Assert.Equal(4m, new StockDB().GetAccountedQty("ItAll.ItGrpName='G1'", "ItAll.ItName", "ItAll.ItName", "ItAll.ItName", "2026-05-31").Tables[0].Rows[0]["BalQty"]);
+            Assert.Contains("ON ITALL.ITMASTID = BILLSUM.ITMASTID AND BILLSUM.dt <= @dtAsOn where", Log.Single().CommandText);
+            Assert.Equal("2026-05-31", Param(Log.Single(), "@dtAsOn"));
+        }
+
+        [Fact]
+        public void CostMethodStockJoinsTheReferenceMasterOnItsOwnKey()
+        {
+            new StockDB().GetAccountedQtyLocWiseWithMasterCostMethod("ItRefMast.TrackNo='T1'", "ItRefMast.TrackNo", "", "", "2026-05-31");
+
+            Assert.Contains("LEFT JOIN ITRefMast ON ItRefDet.itrefmastid = ITRefMast.itrefmastid ", Log.Single().CommandText);
+        }
+
+        [Fact]
         public void LocationWiseStockGroupsByTheStockCountItsHavingTests()
         {
             StockDB stock = new StockDB();

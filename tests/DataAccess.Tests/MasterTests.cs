@@ -140,6 +140,16 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void TheCustomerListHoldsThePartiesOfTheParentsSubAccounts()
+        {
+            Load("PartyAll", "PartyMastId,Name", "P1", "Ravi");
+
+            Assert.Equal("Ravi", new PartyDB().getCustomerListByParentID("H1").Tables[0].Rows[0]["Name"]);
+            Assert.Contains("WHERE PartyAll.PartyMastId IN (SELECT AcSub.PartyMastId FROM AcSub WHERE AcSub.AcParentId = @ParentId)", Log.Single().CommandText);
+            Assert.Equal("H1", Param(Log.Single(), "@ParentId"));
+        }
+
+        [Fact]
         public void PartyMemberNumbersComeFromTheMembershipHead()
         {
             Load("Account", "Pfix", "SH");

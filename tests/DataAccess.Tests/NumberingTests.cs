@@ -96,6 +96,8 @@ namespace DataAccess.Tests
 
             Assert.Equal("BR00042", NewAccountNo("BR", "BR").no);
             Assert.Equal("BR S142", NewAccountNo("BR", "S1").no);
+            Mask(2, 1, 3, " ", "", 0);
+            Assert.Equal(" S1", NewAccountNo("BR", "S1").no);
         }
 
         [Fact]
@@ -148,6 +150,25 @@ namespace DataAccess.Tests
 
             Load("NoMast", "NoMastId,BrPrefixType", "NM1", 0);
             Assert.Equal("R-7", next().no);
+        }
+
+        [Fact]
+        public void ANewBillNumberIsMaskedThenTakesTheLocationAndSectionPrefixes()
+        {
+            Sequence(7, "A7X");
+            Load("NoMast", "NoMastId,BrPrefixType", "NM1", 1);
+            Load("LocSec", "BrPfix", "B");
+            Mask(5, 1, 3, "0", "", 0);
+            DataTable billMast = new DataTable("Billmast");
+            foreach (string column in "LocId,SecId,NoMastId,NoEntryType,Vcno,Pfix,Sfix,Dt,BillNo".Split(','))
+            {
+                billMast.Columns.Add(column);
+            }
+            DataRow row = billMast.Rows.Add("L1", "S1", "NM1", "0", "0", "", "", "2026-05-02");
+
+            InTransaction((tran, db) => { new NomastDB().createNewTransactionNumber(row, "BillNo", "Dt", tran, db); return 0; });
+
+            Assert.Equal("BB007", row["BillNo"]);
         }
 
         [Fact]
@@ -204,7 +225,7 @@ namespace DataAccess.Tests
 
             Assert.False(valid());
             Assert.Contains("Voucher.BillNo='B7' AND Voucher.R = 0  AND Voucher.NomastId ='NM1' AND Voucher.LocId ='L1' AND Voucher.SecId ='S1' " +
-                "AND Voucher.Dt>= '2026-01-01' AND Voucher.Dt<= '2027-01-01'", Sent("Select Voucher.VoucherId")[0].CommandText);
+                "AND Voucher.Dt>= '2026-01-01' AND Voucher.Dt< '2027-01-01'", Sent("Select Voucher.VoucherId")[0].CommandText);
             row["VoucherId"] = "V9";
             Assert.True(valid());
         }

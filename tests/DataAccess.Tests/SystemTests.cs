@@ -185,6 +185,8 @@ namespace DataAccess.Tests
             Assert.Contains("Queryfilename='Bank''s' and GQMast.GQRptMastID='R1'", Log[1].CommandText);
             Assert.Equal("Account = 'Cash'", new QueryDB().getQryStrByID("Q1"));
             Assert.EndsWith("GQMast.GQMastID='Q1'", Log[2].CommandText);
+            command.DSOperatorForId();
+            Assert.Contains("GQOperator.T=0 and (GQOperatorID='#Opt1' or GQOperatorID='#Opt2')", Log[3].CommandText);
         }
 
         [Fact]
